@@ -1,0 +1,116 @@
+using System;
+using System.Runtime.CompilerServices;
+
+namespace SimpleJSON
+{
+    public static class JSON
+    {
+        public static JSONNode Parse(string aJSON)
+        {
+            return JSONNode.Parse(aJSON);
+        }
+
+        /// <summary>
+        /// None, Custom and unknown tags produce null, so callers must check the result.
+        /// </summary>
+        public static JSONNode CreateJSONNodeByTag(JSONNodeType tag)
+        {
+            switch (tag)
+            {
+                case JSONNodeType.Array:
+                    return new JSONArray();
+                case JSONNodeType.Object:
+                    return new JSONObject();
+                case JSONNodeType.String:
+                    return new JSONString(string.Empty);
+                case JSONNodeType.Number:
+                    return new JSONNumber(0);
+                case JSONNodeType.Boolean:
+                    return new JSONBool(false);
+                case JSONNodeType.None:
+                case JSONNodeType.Custom:
+                default:
+                    return null;
+            }
+        }
+
+        public static JSONNode Copy(JSONNode jsonNode)
+        {
+            if (jsonNode == null)
+                return null;
+
+            // A null here means the source kind has no empty counterpart, and the copy is
+            // abandoned.
+            JSONNode node = CreateJSONNodeByTag(jsonNode.Tag);
+            if (node == null)
+                return null;
+
+            CopyTo(node, jsonNode);
+
+            return node;
+        }
+
+        public static void CopyTo(JSONNode targetJsonNode, JSONNode sourceJsonNode)
+        {
+            // Containers are merged key by key into whatever the target already holds; existing
+            // target entries whose keys are absent from the source are left untouched.
+            if(sourceJsonNode.IsObject)
+            {
+                foreach (JSONNode key in sourceJsonNode.Keys)
+                {
+                    string k = (string)key;
+                    JSONNode child = sourceJsonNode[k];
+                    if (child.IsArray || child.IsObject)
+                    {
+                        // An existing container at the target slot is reused and filled
+                        // recursively rather than replaced, so nested merges keep prior content.
+                        if(targetJsonNode[k] == null)
+                        {
+                            if (child.IsArray)
+                                targetJsonNode[k] = new JSONArray();
+                            if (child.IsObject)
+                                targetJsonNode[k] = new JSONObject();
+                        }
+                        CopyTo(targetJsonNode[k], child);
+                    }
+                    else
+                    {
+                        // Plain values are assigned as the source child node itself rather than
+                        // recreated.
+                        targetJsonNode[k] = child;
+                    }
+                }
+            }
+            else if (sourceJsonNode.IsArray)
+            {
+                for (int i = 0; i < sourceJsonNode.Count; i++)
+                {
+                    JSONNode child = sourceJsonNode[i];
+
+                    if (child.IsArray || child.IsObject)
+                    {
+                        // Same reuse rule as for object members, matched by position instead of by
+                        // key.
+                        if (targetJsonNode[i] == null)
+                        {
+                            if (child.IsArray)
+                                targetJsonNode[i] = new JSONArray();
+                            if (child.IsObject)
+                                targetJsonNode[i] = new JSONObject();
+                        }
+                        CopyTo(targetJsonNode[i], child);
+                    }
+                    else
+                    {
+                        targetJsonNode[i] = child;
+                    }
+                }
+            }
+            else
+            {
+                // Leaf nodes carry over only their Value, so the target keeps its own node kind.
+                targetJsonNode.Value = sourceJsonNode.Value;
+            }
+        }
+    }
+}

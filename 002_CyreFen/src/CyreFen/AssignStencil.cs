@@ -1,0 +1,68 @@
+using PaintIn3D;
+using UnityEngine;
+
+namespace CyreFen
+{
+	/// <summary>
+	/// Loads the current stencil into the paintable texture in the stencil painting mode.
+	/// </summary>
+	public class AssignStencil : MonoBehaviour
+	{
+		[Header( "References" )]
+		[SerializeField] private CwPaintableMeshTexture m_PaintableMeshTexture;
+		StencilPaintingGameModeSettings m_StencilPaintingGameModeSettings;
+
+		#region Unity Methods
+		void Start()
+		{
+			SceneManager.Instance.OnSceneLoadedEvent.AddListener( OnScenarioLoaded );
+			// A null stencil changes nothing, so the texture keeps whatever it held.
+			OnStencilChanged( null );
+		}
+
+		void OnDestroy()
+		{
+			if ( m_StencilPaintingGameModeSettings != null )
+			{
+				m_StencilPaintingGameModeSettings.StencilChangedEvent.RemoveListener( OnStencilChanged );
+			}
+
+			SceneManager.Instance.OnSceneLoadedEvent.RemoveListener( OnScenarioLoaded );
+		}
+		#endregion Unity Methods
+
+		#region Private Methods
+		void OnScenarioLoaded()
+		{
+			// Only the stencil painting mode subscribes to stencil changes; other modes leave the
+			// texture untouched.
+			if ( ScenarioManager.Instance.ScenarioData.GameModeSettings is StencilPaintingGameModeSettings mandalaGameModeSettings )
+			{
+				m_StencilPaintingGameModeSettings = mandalaGameModeSettings;
+				m_StencilPaintingGameModeSettings.StencilChangedEvent.AddListener( OnStencilChanged );
+				OnStencilChanged( m_StencilPaintingGameModeSettings.CurrentStencil );
+				return;
+			}
+
+			OnStencilChanged( null );
+		}
+
+		void ApplyStencil( StencilData stencil )
+		{
+			if ( stencil == null )
+			{
+				return;
+			}
+
+			if ( m_PaintableMeshTexture != null )
+			{
+				byte[] dataPNG = stencil.GetTextureAsPNG();
+				// The stencil is passed as PNG bytes and replaces the texture contents.
+				m_PaintableMeshTexture.LoadFromData( dataPNG, true );
+			}
+		}
+
+		void OnStencilChanged( StencilData stencil ) => ApplyStencil( stencil );
+		#endregion Private Methods
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace CyreFen
+{
+    /// <summary>
+    /// Adds nothing to the base panel.
+    /// </summary>
+    public class LoadingUIPanel : FullScreenUIPanel
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace CyreFen
+{
+	public class OpenURL : MonoBehaviour
+	{
+		[SerializeField] protected string url;
+
+		public void Open()
+		{
+			Application.OpenURL(url);
+		}
+	}
+}

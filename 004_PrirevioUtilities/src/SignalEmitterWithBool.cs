@@ -1,0 +1,9 @@
+namespace Prirevio.Utilities
+{
+    /// <summary>
+    /// Concrete emitter type for bool values.
+    /// </summary>
+    public class SignalEmitterWithBool : ParameterizedSignalEmitter<bool>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Prirevio.Utilities
+{
+    /// <summary>
+    /// Concrete emitter type for string values.
+    /// </summary>
+    public class SignalEmitterWithString : ParameterizedSignalEmitter<string>
+    {
+    }
+}
