@@ -7,9 +7,9 @@ public class OpenFirstScene : MonoBehaviour
     public void OnClick()
     {
         var nextScenario = GameSettings.Instance.AllScenarios[0];
-        // A first scenario whose closing video has not been watched reloads its scene; otherwise
-        // the world map opens.
-        if (nextScenario.CurrentState < ScenarioData.State.ClosingVideoWatched)
+        // A first scenario that is not completed reloads its scene; otherwise the world map
+        // opens.
+        if (nextScenario.CurrentState < ScenarioData.State.Completed)
         {
             SceneManager.Instance.LoadScene(GameSettings.Instance.AllScenarios[0].SceneData, false);
         }

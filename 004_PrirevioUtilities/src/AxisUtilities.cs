@@ -9,10 +9,9 @@ namespace Prirevio.Utilities
     public static class AxisUtilities
     {
         /// <summary>
-        /// Only Axis values 0 to 4 are tested when reading flags, so an Axis numbered 5 or higher
-        /// is never returned by GetAxisFromFlags.
+        /// Axis values 0 to 5, all six axes, are tested when reading flags.
         /// </summary>
-        private static int s_MaxAxisID = 5;
+        private static int s_MaxAxisID = 6;
 
         //------------------------------------------------------------------------------------------------------------------
         // Public

@@ -77,16 +77,16 @@ namespace Prirevio.Utilities
             // Defaults to the flat band, also used for any value outside the above and below
             // ranges.
             int start = (int)Direction.North;
-            int end = (int)Direction.West;
-            if (dir >= (int)Direction.NorthAbove && dir <= (int)Direction.WestAbove)
+            int end = (int)Direction.NorthWest;
+            if (dir >= (int)Direction.NorthAbove && dir <= (int)Direction.NorthWestAbove)
             {
                 start = (int)Direction.NorthAbove;
-                end = (int)Direction.WestAbove;
+                end = (int)Direction.NorthWestAbove;
             }
-            else if (dir >= (int)Direction.NorthBelow && dir <= (int)Direction.WestBelow)
+            else if (dir >= (int)Direction.NorthBelow && dir <= (int)Direction.NorthWestBelow)
             {
                 start = (int)Direction.NorthBelow;
-                end = (int)Direction.WestBelow;
+                end = (int)Direction.NorthWestBelow;
             }
 
             for (int i = 0; i < steps; ++i)

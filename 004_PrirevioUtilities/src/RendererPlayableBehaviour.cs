@@ -20,7 +20,7 @@ namespace Prirevio.Utilities
         [SerializeField]
         private bool m_ResetOnPause;
 
-        private bool m_HasSetTextures = true;
+        private bool m_HasSetTextures = false;
         private Renderer m_Renderer;
 
         public override void ProcessFrame(Playable playable, FrameData info, object playerData)

@@ -2,6 +2,7 @@ using System.Collections;
 using AK.Wwise;
 using DG.Tweening;
 using UnityEngine;
+using Event = AK.Wwise.Event;
 
 namespace CyreFen
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using RCDev.ObjectPool;
+using Prirevio.Utilities;
 using Prirevio.UIUtilities;
 using TMPro;
 using UnityEngine;
@@ -28,8 +28,8 @@ namespace CyreFen
         [SerializeField] private TextMeshProUGUI m_ScenarioStatusText;
         [SerializeField] private Pressable m_StartScenarioButton;
         
-        private ObjectPool<NodeIndicatorInPopupUI> m_NodeIndicatorPool;
-        private ObjectPool<PlayerIndicatorInPopupUI> m_OtherPlayersIndicatorPool;
+        private MonoBehaviourPool<NodeIndicatorInPopupUI> m_NodeIndicatorPool;
+        private MonoBehaviourPool<PlayerIndicatorInPopupUI> m_OtherPlayersIndicatorPool;
 
         private NodeUI m_CurrentNode;
         public NodeUI CurrentNode => m_CurrentNode;
@@ -40,17 +40,11 @@ namespace CyreFen
         /// </summary>
         private void Awake()
         {
-            m_NodeIndicatorPool = new ObjectPool<NodeIndicatorInPopupUI>(
-                m_NodeIndicatorPrefab, 
-                null,
-                nodeIndicator => nodeIndicator.gameObject.SetActive(true),
-                nodeIndicator => nodeIndicator.gameObject.SetActive(false), m_CurrentPathNodeParent);
+            m_NodeIndicatorPool = new MonoBehaviourPool<NodeIndicatorInPopupUI>(
+                m_NodeIndicatorPrefab.GetComponent<NodeIndicatorInPopupUI>(), m_CurrentPathNodeParent, false);
             
-            m_OtherPlayersIndicatorPool = new ObjectPool<PlayerIndicatorInPopupUI>(
-                m_OtherPlayersIndicatorPrefab, 
-                null,
-                otherPlayerIndicator => otherPlayerIndicator.gameObject.SetActive(true),
-                otherPlayerIndicator => otherPlayerIndicator.gameObject.SetActive(false), m_OtherPlayersIndicatorParent);
+            m_OtherPlayersIndicatorPool = new MonoBehaviourPool<PlayerIndicatorInPopupUI>(
+                m_OtherPlayersIndicatorPrefab.GetComponent<PlayerIndicatorInPopupUI>(), m_OtherPlayersIndicatorParent, false);
             
             // Subscribe to pressable release event
             if (m_StartScenarioButton != null)
@@ -271,9 +265,9 @@ namespace CyreFen
             if (m_CurrentNode == null)
                 return;
 
-            // This relies on the State enum order: every value from CanBeStarted_NotFinished
+            // This relies on the State enum order: every value from Unlocked
             // upward is startable.
-            if (m_CurrentNode.CurrentState >= ScenarioData.State.CanBeStarted_NotFinished)
+            if (m_CurrentNode.CurrentState >= ScenarioData.State.Unlocked)
             {
                 // Show button, hide text
                 if (m_StartScenarioButton != null)
@@ -370,7 +364,7 @@ namespace CyreFen
         {
             // The state is checked again on click, because the button may still be visible for a
             // frame after the state drops.
-            if (m_CurrentNode == null || m_CurrentNode.CurrentState < ScenarioData.State.CanBeStarted_NotFinished)
+            if (m_CurrentNode == null || m_CurrentNode.CurrentState < ScenarioData.State.Unlocked)
                 return;
             
             SceneManager.Instance.LoadScene(m_CurrentNode.ScenarioData.SceneData);

@@ -83,7 +83,7 @@ namespace CyreFen
         return false;
       }
       // This relies on the State enum values being ordered by progress.
-      return m_ScenariosInOrder[0].CurrentState >= ScenarioData.State.Startable;
+      return m_ScenariosInOrder[0].CurrentState >= ScenarioData.State.Unlocked;
     }
 
     // Returns whether this path's scenarios are available, meaning the user can select it
@@ -95,7 +95,7 @@ namespace CyreFen
         return false;
       }
       // This checks the second scenario, so a path with a single scenario is out of range here.
-      return m_ScenariosInOrder[1].CurrentState >= ScenarioData.State.Available;
+      return m_ScenariosInOrder[1].CurrentState >= ScenarioData.State.Unlocked;
     }
 
     public bool IsPathVisible()
@@ -105,7 +105,7 @@ namespace CyreFen
         Debug.LogWarning("No scenarios in path");
         return false;
       }
-      return m_ScenariosInOrder[1].CurrentState >= ScenarioData.State.Visible;
+      return m_ScenariosInOrder[1].CurrentState >= ScenarioData.State.Locked;
     }
 
     public bool IsPathCompleted()

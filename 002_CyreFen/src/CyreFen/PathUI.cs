@@ -157,9 +157,9 @@ namespace CyreFen
             if (m_RevealTriggerNodeIndex >= 0 && m_RevealTriggerNodeIndex < m_NodesInOrder.Count)
             {
                 var triggerNode = m_NodesInOrder[m_RevealTriggerNodeIndex];
-                // Only show if the trigger node is in RevealedButCantBeClicked state (1) or higher
+                // Only show if the trigger node is in Locked state (1) or higher
                 shouldBeVisible = triggerNode.ScenarioData != null && 
-                                triggerNode.ScenarioData.CurrentState > ScenarioData.State.Unknown;
+                                triggerNode.ScenarioData.CurrentState > ScenarioData.State.Unrevealed;
                 
                 if (shouldBeVisible)
                 {

@@ -1,5 +1,4 @@
 using System.Collections;
-using CyreFen.Map;
 using Prirevio.UIUtilities;
 using UnityEngine;
 
@@ -174,7 +173,6 @@ namespace CyreFen
             base.Hide(skipAnimation, skipAudio);
 
 
-            // The ambience slider is saved and initialised but not reset here.
             if (m_MasterVolumeSlider != null)
             {
                 m_MasterVolumeSlider.ResetSliderAndVolume();
@@ -195,11 +193,14 @@ namespace CyreFen
             {
                 m_BrushSFXVolumeSlider.ResetSliderAndVolume();
             }
+            if (m_AmbienceVolumeSlider != null)
+            {
+                m_AmbienceVolumeSlider.ResetSliderAndVolume();
+            }
         }
 
         /// <summary>
-        /// Returns false and does not write the save if any slider fails to serialize; the ambience
-        /// slider is not serialized here.
+        /// Returns false and does not write the save if any slider fails to serialize.
         /// </summary>
         private bool SaveGeneralSettings()
         {
@@ -238,7 +239,13 @@ namespace CyreFen
                 isBrushSFXValid = m_BrushSFXVolumeSlider.SerializeVolume();
             }
 
-            if (!isMasterValid || !isMusicValid || !isSFXValid || !isVoiceoverValid || !isBrushSFXValid)
+            bool isAmbienceValid = true;
+            if (m_AmbienceVolumeSlider != null)
+            {
+                isAmbienceValid = m_AmbienceVolumeSlider.SerializeVolume();
+            }
+
+            if (!isMasterValid || !isMusicValid || !isSFXValid || !isVoiceoverValid || !isBrushSFXValid || !isAmbienceValid)
             {
                 return false;
             }

@@ -116,7 +116,7 @@ namespace CyreFen
             ScenarioData lastScenario = null;
             PathData lastPathData = null;
 
-            if (GameManager.Instance.PlayMode == PlayMode.Normal
+            if (GameManager.Instance.PlayMode != GameSettings.PlayMode.Offline
                 && GameManager.Instance.OtherPlayers != null
                 && GameManager.Instance.OtherPlayers.Count > 0)
             {

@@ -93,7 +93,7 @@ namespace Prirevio.FileSystem
                 if (jsonNode == null)
                     jsonNode = new JSONObject();
                 
-                JSON.CopyTo(targetNode, jsonNode);
+                SimpleJSON.JSON.CopyTo(targetNode, jsonNode);
                 m_IsDirty = true;
             }
         }
@@ -137,7 +137,7 @@ namespace Prirevio.FileSystem
         public JSONNode LoadObjectFromFile(string[] categories)
         {
             GetOrCreateFileRootNode();
-            return JSON.Copy(LoadObjectInternal(categories, m_FileRootNode));
+            return SimpleJSON.JSON.Copy(LoadObjectInternal(categories, m_FileRootNode));
         }
         
         /// <summary>
@@ -286,10 +286,13 @@ namespace Prirevio.FileSystem
 
             if (string.IsNullOrEmpty(json))
                 return;
+
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(filePath)));
+            File.WriteAllText(filePath, json);
             
             // Refreshes the cached stored version to match what was just written, so later file
             // loads compare against it.
-            m_FileRootNode = JSON.Copy(m_CurrentRootNode); // Force refresh file node
+            m_FileRootNode = SimpleJSON.JSON.Copy(m_CurrentRootNode); // Force refresh file node
             Debug.Log("File succesfully saved! (" + filePath + ")");
             m_IsDirty = false;
         }
@@ -299,7 +302,7 @@ namespace Prirevio.FileSystem
             GetOrCreateFileRootNode();
             // The working tree is a copy of the stored tree, so edits stay apart until the next
             // save. If reading failed the copy is null and the caller substitutes an empty object.
-            m_CurrentRootNode = JSON.Copy(m_FileRootNode);
+            m_CurrentRootNode = SimpleJSON.JSON.Copy(m_FileRootNode);
             Debug.Log("File succesfully loaded! (" + m_Filename + ")");
             return m_CurrentRootNode;
         }
@@ -320,9 +323,9 @@ namespace Prirevio.FileSystem
                 return false;
             }
             
-            var json = "";
+            var json = File.Exists(filePath) ? File.ReadAllText(filePath) : "";
 
-            // An empty read is accepted as a new, empty save rather than an error.
+            // An absent or empty file is accepted as a new, empty save rather than an error.
             if (string.IsNullOrEmpty(json))
             {
                 Debug.LogWarning("File is empty! (" + filePath + ")");
@@ -348,7 +351,7 @@ namespace Prirevio.FileSystem
 	            // decimals read back correctly.
 	            var previousCultureInfo = CultureInfo.CurrentCulture;
 	            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-                JSONNode jsonNode = JSON.Parse(json);
+                JSONNode jsonNode = SimpleJSON.JSON.Parse(json);
 	            CultureInfo.CurrentCulture = previousCultureInfo;
 				
                 // A null parse result counts as a failure and leaves the cached file tree

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace Prirevio.Utilities
+{
+    public delegate void VoidDelegate();
+    public delegate void MonoBehaviourDelegate(MonoBehaviour monoBehaviour);
+}

@@ -1,0 +1,9 @@
+namespace Prirevio.Utilities
+{
+    public enum NullableBooleanType
+    {
+        True,
+        False,
+        Null
+    }
+}
