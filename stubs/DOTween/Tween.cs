@@ -338,18 +338,10 @@ namespace DG.Tweening
     {
         private static readonly List<Tween> s_Tweens = new List<Tween>();
         private static DOTweenComponent s_Instance;
-        private float m_LastRealtime;
 
-        internal static void Add(Tween tween)
+        static DOTweenComponent()
         {
-            if (s_Instance == null)
-            {
-                GameObject runner = new GameObject("[DOTween]");
-                s_Instance = runner.AddComponent<DOTweenComponent>();
-                s_Instance.m_LastRealtime = Time.realtimeSinceStartup;
-                UnityEngine.Object.DontDestroyOnLoad(runner);
-            }
-            s_Tweens.Add(tween);
+            StandIn.Player.Resetting += () => s_Tweens.Clear();
         }
 
         internal static List<Tween> Tweens
@@ -357,16 +349,24 @@ namespace DG.Tweening
             get { return s_Tweens; }
         }
 
+        internal static void Add(Tween tween)
+        {
+            if (s_Instance == null)
+            {
+                GameObject runner = new GameObject("[DOTween]");
+                s_Instance = runner.AddComponent<DOTweenComponent>();
+                UnityEngine.Object.DontDestroyOnLoad(runner);
+            }
+            s_Tweens.Add(tween);
+        }
+
         private void Update()
         {
-            float now = Time.realtimeSinceStartup;
-            float unscaled = now - m_LastRealtime;
-            m_LastRealtime = now;
             foreach (Tween tween in s_Tweens.ToArray())
             {
                 if (!tween.m_Nested && tween.m_Active)
                 {
-                    tween.Step(tween.m_Unscaled ? unscaled : Time.deltaTime);
+                    tween.Step(tween.m_Unscaled ? Time.unscaledDeltaTime : Time.deltaTime);
                 }
             }
             s_Tweens.RemoveAll(t => t.m_Nested || !t.m_Active);

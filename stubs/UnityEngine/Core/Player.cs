@@ -32,7 +32,7 @@ namespace StandIn
         private static readonly List<Object> s_DestroyQueue = new List<Object>();
         private static readonly List<AsyncOperation> s_Operations = new List<AsyncOperation>();
         private static readonly List<Exception> s_Exceptions = new List<Exception>();
-        private static readonly Dictionary<(Type, string), MethodInfo> s_Messages = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly Dictionary<string, Dictionary<Type, MethodInfo>> s_Messages = new Dictionary<string, Dictionary<Type, MethodInfo>>();
         private static SceneRecord s_Active;
         private static SceneRecord s_Building;
         private static List<GameObject> s_BuildList;
@@ -66,23 +66,10 @@ namespace StandIn
             RunStarts();
             SendToLive("Update", true);
             StepCoroutines();
-            foreach (Invocation invocation in s_Invokes.ToArray())
-            {
-                if (Time.s_Time >= invocation.m_At - 1e-6)
-                {
-                    s_Invokes.Remove(invocation);
-                    if (FindMessage(invocation.m_Owner.GetType(), invocation.m_Method, Array.Empty<object>()) == null)
-                    {
-                        Console.Error.WriteLine("Trying to Invoke method: " + invocation.m_Owner.GetType().Name + "." + invocation.m_Method + " couldn't be called.");
-                    }
-                    else if (!invocation.m_Owner.m_Destroyed)
-                    {
-                        Send(invocation.m_Owner, invocation.m_Method);
-                    }
-                }
-            }
+            StepInvokes();
             SendToLive("OnGUI", true);
             FlushDestroys();
+            Input.EndFrame();
         }
 
         public static void RunFor(float seconds)
@@ -103,11 +90,6 @@ namespace StandIn
         {
             SendToLive("OnApplicationQuit", false);
             QuitRequested = true;
-        }
-
-        internal static void RequestQuit()
-        {
-            Quit();
         }
 
         public static void Reset()
@@ -327,11 +309,13 @@ namespace StandIn
 
         private static void SendToLive(string message, bool startedAndEnabled, params object[] args)
         {
+            Dictionary<Type, MethodInfo> table = Table(message);
             foreach (Component c in LiveComponents())
             {
-                if (!c.m_Destroyed && c.m_Awoken && c.m_GameObject.activeInHierarchy && (!startedAndEnabled || (c.m_Started && c.IsEnabled)))
+                MethodInfo method = FindMessage(table, c.GetType(), message, args);
+                if (method != null && !c.m_Destroyed && c.m_Awoken && c.m_GameObject.activeInHierarchy && (!startedAndEnabled || (c.m_Started && c.IsEnabled)))
                 {
-                    Send(c, message, args);
+                    Call(c, method, args);
                 }
             }
         }
@@ -399,7 +383,11 @@ namespace StandIn
                 }
                 return null;
             }
-            MethodInfo method = FindMessage(target.GetType(), message, args);
+            return Call(target, FindMessage(Table(message), target.GetType(), message, args), args);
+        }
+
+        private static object Call(object target, MethodInfo method, object[] args)
+        {
             if (method == null)
             {
                 return null;
@@ -415,16 +403,26 @@ namespace StandIn
             }
         }
 
-        private static MethodInfo FindMessage(Type type, string message, object[] args)
+        private static Dictionary<Type, MethodInfo> Table(string message)
         {
-            if (!s_Messages.TryGetValue((type, message), out MethodInfo method))
+            if (!s_Messages.TryGetValue(message, out Dictionary<Type, MethodInfo> table))
+            {
+                table = new Dictionary<Type, MethodInfo>();
+                s_Messages[message] = table;
+            }
+            return table;
+        }
+
+        private static MethodInfo FindMessage(Dictionary<Type, MethodInfo> table, Type type, string message, object[] args)
+        {
+            if (!table.TryGetValue(type, out MethodInfo method))
             {
                 Type[] parameters = Array.ConvertAll(args, a => a?.GetType() ?? typeof(object));
                 for (Type t = type; t != null && method == null; t = t.BaseType)
                 {
                     method = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, parameters, null);
                 }
-                s_Messages[(type, message)] = method;
+                table[type] = method;
             }
             return method;
         }
@@ -497,6 +495,25 @@ namespace StandIn
                 if (coroutine.m_Owner.m_GameObject == (object)go)
                 {
                     coroutine.m_Done = true;
+                }
+            }
+        }
+
+        private static void StepInvokes()
+        {
+            foreach (Invocation invocation in s_Invokes.ToArray())
+            {
+                if (Time.s_Time >= invocation.m_At - 1e-6)
+                {
+                    s_Invokes.Remove(invocation);
+                    if (FindMessage(Table(invocation.m_Method), invocation.m_Owner.GetType(), invocation.m_Method, Array.Empty<object>()) == null)
+                    {
+                        Console.Error.WriteLine("Trying to Invoke method: " + invocation.m_Owner.GetType().Name + "." + invocation.m_Method + " couldn't be called.");
+                    }
+                    else if (!invocation.m_Owner.m_Destroyed)
+                    {
+                        Send(invocation.m_Owner, invocation.m_Method);
+                    }
                 }
             }
         }
@@ -628,17 +645,16 @@ namespace StandIn
             List<GameObject> outerList = s_BuildList;
             s_Building = scene;
             s_BuildList = new List<GameObject>();
+            List<GameObject> built = s_BuildList;
             try
             {
                 s_Builders[name]();
             }
-            catch (Exception e)
+            finally
             {
-                LogException(e);
+                s_Building = outerScene;
+                s_BuildList = outerList;
             }
-            List<GameObject> built = s_BuildList;
-            s_Building = outerScene;
-            s_BuildList = outerList;
             scene.m_Loaded = true;
             foreach (GameObject go in built)
             {

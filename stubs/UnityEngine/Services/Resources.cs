@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine (Unity engine): Resources over host-registered assets, and the host API of the services. Not the real library.
 using System;
 using System.Collections.Generic;
+using StandIn;
 using UnityEngine;
 
 namespace UnityEngine
@@ -8,6 +9,11 @@ namespace UnityEngine
     public static class Resources
     {
         internal static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
+
+        static Resources()
+        {
+            Player.Resetting += registered.Clear;
+        }
 
         public static T Load<T>(string path) where T : Object
         {
@@ -18,11 +24,9 @@ namespace UnityEngine
 
 namespace StandIn
 {
-    public static partial class Assets
+    public static class Assets
     {
         public static void Register(string path, UnityEngine.Object asset) => Resources.registered[path] = asset;
-
-        public static void ClearRegistered() => Resources.registered.Clear();
 
         public static Texture2D CreateTexture(string name, int width, int height, byte[] rgba32 = null, bool readable = true)
         {
