@@ -47,7 +47,7 @@ namespace UnityEngine
                 foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     bool serialized = unityStruct || field.IsPublic || field.IsDefined(typeof(SerializeField), false);
-                    if (serialized && !field.IsInitOnly && !field.IsNotSerialized && IsSupported(field.FieldType))
+                    if (serialized && !field.IsInitOnly && !field.IsDefined(typeof(NonSerializedAttribute), false) && IsSupported(field.FieldType))
                         yield return field;
                 }
             }
@@ -75,7 +75,7 @@ namespace UnityEngine
             Type element = ElementType(type);
             if (element != null)
                 return ElementType(element) == null && IsSupported(element);
-            if (typeof(Object).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface || type.IsGenericTypeDefinition)
+            if (typeof(Object).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface || (type.Namespace ?? "").StartsWith("System"))
                 return false;
             return (type.IsValueType && type.Namespace == "UnityEngine") || type.IsDefined(typeof(SerializableAttribute), false);
         }

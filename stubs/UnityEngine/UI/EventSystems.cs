@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.EventSystems (Unity uGUI): event data, handler interfaces and ExecuteEvents. Not the real library.
 using System;
 using System.Collections.Generic;
+using StandIn;
 
 namespace UnityEngine.EventSystems
 {
@@ -134,7 +135,7 @@ namespace UnityEngine.EventSystems
                 }
                 catch (Exception exception)
                 {
-                    Debug.LogError(exception);
+                    Player.LogException(exception);
                 }
             }
             return handlers.Count > 0;
@@ -161,9 +162,9 @@ namespace UnityEngine.EventSystems
             {
                 return result;
             }
-            foreach (Component component in target.GetComponentsInChildren<Component>(true))
+            foreach (Component component in target.m_Components.ToArray())
             {
-                if (component.gameObject == target && component is T handler && (!(component is Behaviour behaviour) || behaviour.enabled))
+                if (component is T handler && component.IsEnabled)
                 {
                     result.Add(handler);
                 }

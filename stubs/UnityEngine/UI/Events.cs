@@ -8,6 +8,7 @@ namespace UnityEngine.Events
 
     public delegate void UnityAction<T0>(T0 arg0);
 
+    [Serializable]
     public abstract class UnityEventBase
     {
         // Reactions bound "in the inspector" (through StandIn.Persistent) run before runtime listeners, as in Unity.
@@ -41,6 +42,7 @@ namespace UnityEngine.Events
         }
     }
 
+    [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call)
@@ -69,6 +71,7 @@ namespace UnityEngine.Events
         }
     }
 
+    [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
         public UnityEvent()
@@ -101,6 +104,7 @@ namespace UnityEngine.Events
         }
     }
 
+    [Serializable]
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void Invoke(T0 arg0, T1 arg1)

@@ -22,6 +22,18 @@ namespace StandIn
         private static GameObject s_LastPress;
         private static float s_PressTime = float.NegativeInfinity;
 
+        static Pointer()
+        {
+            Player.Resetting += () =>
+            {
+                s_Hovered = new List<GameObject>();
+                s_Pressing = false;
+                s_Press = s_ClickTarget = s_LastPress = null;
+                s_PressTime = float.NegativeInfinity;
+                s_Data.clickCount = 0;
+            };
+        }
+
         public static void Down(GameObject target)
         {
             if (!Reachable(target))
@@ -33,7 +45,7 @@ namespace StandIn
             {
                 pressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
             }
-            float time = Time.realtimeSinceStartup;
+            float time = Time.unscaledTime;
             s_Data.clickCount = pressed != null && pressed == s_LastPress && time - s_PressTime < DoubleClickTime ? s_Data.clickCount + 1 : 1;
             s_PressTime = time;
             s_LastPress = pressed;
