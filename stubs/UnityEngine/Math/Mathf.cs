@@ -36,7 +36,12 @@ namespace UnityEngine
 
     public static class Random
     {
-        static readonly System.Random s_Random = new System.Random(12345);
+        static System.Random s_Random = new System.Random(12345);
+
+        static Random()
+        {
+            StandIn.Player.Resetting += () => s_Random = new System.Random(12345);
+        }
 
         public static float Range(float minInclusive, float maxInclusive)
         {
