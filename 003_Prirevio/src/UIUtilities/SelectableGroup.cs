@@ -118,7 +118,7 @@ namespace Prirevio.UIUtilities
 
             int selectableIndex = GetIndex(selectable);
 
-            if (selectableIndex < 0)
+            if (selectableIndex < 0 && selectable != null)
             {
                 return;
             }
