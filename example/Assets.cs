@@ -15,13 +15,14 @@ namespace Example
 
         internal static GameSettings Settings => s_Settings ??= CreateSettings();
 
-        // The world map's check point signal (TimelineManager jumps between markers carrying it).
+        // The check point signal of every timeline (TimelineManager jumps between markers carrying it).
         internal static SignalAsset CheckPoint { get; } = Timelines.Signal("CheckPoint");
 
         internal static void Register()
         {
             StandIn.Assets.Register("GameSettings", Settings);
             StandIn.Assets.Register("UserSaveGame", Asset<UserSaveGame>("UserSaveGame"));
+            ScenarioScene.MakeBrushPrefabs(Settings);
         }
 
         private static GameSettings CreateSettings()
@@ -42,13 +43,21 @@ namespace Example
             ScenarioData stillWater = Scenario(0, "Still Water", "A pond at dawn.", free, allowed, common, false);
             ScenarioData stoneGarden = Scenario(1, "Stone Garden", "Raked sand and a leaf to trace.", stencil, allowed, common, true);
             ScenarioData lotusCircle = Scenario(2, "Lotus Circle", "A mandala on the temple floor.", mandala, allowed, common, false);
-            List<ScenarioData> scenarios = new List<ScenarioData> { stillWater, stoneGarden, lotusCircle };
+            ScenarioData cloudTerrace = Scenario(3, "Cloud Terrace", "Tea above the clouds.", free, allowed, common, false);
+            // Still Water is the hub where the paths meet: the popup gives it no progress dots and skips it when counting.
+            Set(stillWater, "isHubScenario", true);
+            List<ScenarioData> scenarios = new List<ScenarioData> { stillWater, stoneGarden, lotusCircle, cloudTerrace };
 
             List<PathData> paths = new List<PathData>
             {
-                Path(0, "Mountain Path", "Up along the stream.", stillWater, stoneGarden),
+                Path(0, "Mountain Path", "Up along the stream.", stillWater, stoneGarden, cloudTerrace),
                 Path(1, "Forest Path", "Under the old cedars.", stillWater, lotusCircle)
             };
+            foreach (ScenarioData scenario in scenarios)
+            {
+                bool lastOnPath = paths.Exists(p => p.ScenariosInOrder[p.ScenariosInOrder.Count - 1] == scenario);
+                Set(scenario, "worldMapTimeLine", ScenarioTimelines.WorldMap(((Object)scenario).name, lastOnPath));
+            }
 
             List<SceneData> scenarioScenes = scenarios.ConvertAll(s => s.SceneData);
             List<SceneData> allScenes = new List<SceneData> { splash, common };
@@ -75,7 +84,9 @@ namespace Example
                 ("allStoneImages", stones),
                 ("timeToUnlockNextScenario", new TimeUnit { Hours = 24 }),
                 ("showVersion", true),
-                ("showUserDisplay", true));
+                ("showUserDisplay", true),
+                ("holdBrushRotation", new Vector3(-60f, 0f, 0f)),
+                ("pickBrushDuration", 0.5f));
         }
 
         private static SceneData Scene(string name, bool persistent, bool loadingScreen, bool clickToContinue, params SceneData[] required)
@@ -102,10 +113,9 @@ namespace Example
                 ("allowedBrushes", brushes),
                 ("hasRain", rain),
                 ("showTutorial", id == 0),
-                ("arrivingTimeLine", Timelines.Create(key + "_Arriving")),
-                ("inGameTimeLine", Timelines.Create(key + "_InGame")),
-                ("leavingTimeLine", Timelines.Create(key + "_Leaving")),
-                ("worldMapTimeLine", Timelines.Create(key + "_WorldMap")),
+                ("arrivingTimeLine", ScenarioTimelines.Arriving(key, name, tagLine)),
+                ("inGameTimeLine", Painting.WithSignals(ScenarioTimelines.InGame(key))),
+                ("leavingTimeLine", ScenarioTimelines.Leaving(key)),
                 ("musicStartEvent", Wwise.Event("Play_Music_" + key)),
                 ("musicStopEvent", Wwise.Event("Stop_Music_" + key)));
         }

@@ -15,7 +15,7 @@ namespace Example
     // order so that the managers the others unsubscribe from on destruction go last.
     internal static class CommonScene
     {
-        private static readonly Vector2[] s_NodePositions = { new Vector2(0f, -200f), new Vector2(-300f, 100f), new Vector2(300f, 100f) };
+        private static readonly Vector2[] s_NodePositions = { new Vector2(0f, -200f), new Vector2(-300f, 100f), new Vector2(300f, 100f), new Vector2(-300f, 400f) };
 
         internal static void Build()
         {
@@ -34,6 +34,7 @@ namespace Example
             new GameObject("FirebaseManager").AddComponent<FirebaseManager>();
             Scenes();
             new GameObject("GameManager").AddComponent<GameManager>();
+            Extras.Common(ui.transform);
         }
 
         private static void Scenes()
@@ -101,6 +102,7 @@ namespace Example
             Timelines.SetPlayOnAwake(timeline.GetComponent<PlayableDirector>(), false);
             Set(timelineManager, "m_CheckPointSignal", GameAssets.CheckPoint);
             Set(map, "m_TimelineManager", timelineManager);
+            ScenarioTimelines.BindWorldMap(timeline, timelineManager, map);
             return map;
         }
 
@@ -253,6 +255,8 @@ namespace Example
             Display<VersionDisplay>("VersionDisplay", canvas);
             Display<UserDisplay>("UserDisplay", canvas);
             Ui<InGameConsoleDisplay>("InGameConsole", canvas);
+            Extras.DebugDisplays(canvas);
+            SceneButtons.Build(canvas, GameAssets.Settings.AllScenarios[0].SceneData);
         }
 
         private static void Display<T>(string name, Transform canvas) where T : MonoBehaviour

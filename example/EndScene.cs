@@ -6,7 +6,7 @@ using static Example.Build;
 
 namespace Example
 {
-    // The end scene: its SceneRoot and the end panel's text and join button. Survey, restart and quit come later.
+    // The end scene: its SceneRoot, the end panel's text and join button, and the survey, restart and close buttons.
     internal static class EndScene
     {
         internal static void Build()
@@ -22,6 +22,13 @@ namespace Example
             Set(panel, "m_JoinButtonObject", join.gameObject);
             Set(panel, "m_SignUpText", "Thank you for walking with us. Join the fellowship to keep your stones.");
             Set(panel, "m_AlreadySignedUpText", "Thank you for walking with us.");
+            OpenURLFeedbackSurvey survey = Button("SurveyButton", canvas.transform, null).gameObject.AddComponent<OpenURLFeedbackSurvey>();
+            Set(survey, "url", "https://survey.cyrefen.example/feedback?version=");
+            StandIn.Persistent.Bind(survey.GetComponent<Pressable>().ReleaseEvent, _ => survey.Open());
+            RestartGame restart = Button("RestartButton", canvas.transform, null).gameObject.AddComponent<RestartGame>();
+            StandIn.Persistent.Bind(restart.GetComponent<Pressable>().ReleaseEvent, _ => restart.Restart());
+            CloseApplication close = Button("QuitButton", canvas.transform, null).gameObject.AddComponent<CloseApplication>();
+            StandIn.Persistent.Bind(close.GetComponent<Pressable>().ReleaseEvent, _ => close.Close());
         }
     }
 }

@@ -21,6 +21,7 @@ namespace Example
                     Write(go, 0, screen);
                 }
             }
+            screen.Append(Extras.Overlays());
             return screen.ToString().TrimEnd();
         }
 
@@ -39,7 +40,7 @@ namespace Example
             string shown = Shown(go, group);
             if (shown.Length > 0 || children.Length > 0)
             {
-                screen.Append(' ', depth * 2).Append(go.name).Append(Placed(go)).Append(shown).AppendLine().Append(children);
+                screen.Append(' ', depth * 2).Append(go.name).Append(Placed(go)).Append(shown).Append(Scaled(go)).AppendLine().Append(children);
             }
         }
 
@@ -66,6 +67,10 @@ namespace Example
                 {
                     shown.Append(" alpha ").Append(Number(image.color.a));
                 }
+                if (image.color.r < 1f || image.color.g < 1f || image.color.b < 1f)
+                {
+                    shown.Append(" tint #").Append(ColorUtility.ToHtmlStringRGB(image.color));
+                }
             }
             if (go.GetComponent<TMP_InputField>() is TMP_InputField input)
             {
@@ -79,6 +84,9 @@ namespace Example
             {
                 shown.Append(" alpha ").Append(Number(group.alpha));
             }
+            shown.Append(Painting.Shown(go));
+            shown.Append(Extras.Shown(go));
+            shown.Append(ScenarioScene.Shown(go));
             return shown.ToString();
         }
 
@@ -94,6 +102,13 @@ namespace Example
                 return " @(" + Number(rect.anchoredPosition.x) + ", " + Number(rect.anchoredPosition.y) + ")";
             }
             return "";
+        }
+
+        // A scale away from 1 (a hovered node's pulse, a panel's scale animation).
+        private static string Scaled(GameObject go)
+        {
+            Vector3 scale = go.transform.localScale;
+            return scale == Vector3.one ? "" : " scale " + Number(scale.x);
         }
 
         private static string Number(float value) => value.ToString("0.##", CultureInfo.InvariantCulture);

@@ -12,7 +12,7 @@ namespace Example
     // one typed command at a time.
     public static class Host
     {
-        public const string Commands = "click NAME, hover NAME, leave NAME, type NAME TEXT, key KEYCODE, paint X Y Z, focus on|off, wait SECONDS, look, quit";
+        public const string Commands = "click NAME, hover NAME, leave NAME, type NAME TEXT, slide NAME VALUE, key KEYCODE, paint X Y Z, paint up, focus on|off, wait SECONDS, look, quit";
 
         public static bool HasQuit => Player.QuitRequested;
 
@@ -23,6 +23,7 @@ namespace Example
             Services.Version = "1.0.0";
             GameAssets.Register();
             GameSettings settings = GameAssets.Settings;
+            Extras.DebugFlags(settings);
             Player.RegisterScene(settings.SplashScreenSceneData.SceneName, SplashScene.Build);
             Player.RegisterScene(settings.CommonSceneName, CommonScene.Build);
             foreach (ScenarioData scenario in settings.AllScenarios)
@@ -44,6 +45,11 @@ namespace Example
             }
             string rest = words.Length > 1 ? words[1].Trim() : "";
             string output = "";
+            // Any other action lifts a held brush first (a click or a key needs the mouse up).
+            if (Array.IndexOf(new[] { "paint", "wait", "look" }, words[0].ToLowerInvariant()) < 0)
+            {
+                StandIn.Paint.Lift();
+            }
             switch (words[0].ToLowerInvariant())
             {
                 case "click":
@@ -57,6 +63,9 @@ namespace Example
                     break;
                 case "type":
                     output = Type(rest);
+                    break;
+                case "slide":
+                    output = Slide(rest);
                     break;
                 case "key":
                     if (Enum.TryParse(rest, true, out KeyCode key))
@@ -117,6 +126,23 @@ namespace Example
             return "";
         }
 
+        // Drags a slider to a value, as the player's pointer would: its On Value Changed runs.
+        private static string Slide(string rest)
+        {
+            string[] parts = rest.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            UnityEngine.UI.Slider slider = parts.Length > 0 ? Player.Find(parts[0])?.GetComponent<UnityEngine.UI.Slider>() : null;
+            if (slider == null)
+            {
+                return "no active slider named " + (parts.Length > 0 ? parts[0] : "");
+            }
+            if (parts.Length < 2 || !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float value))
+            {
+                return "slide takes a value, e.g. slide MusicVolume 0.5";
+            }
+            slider.value = value;
+            return "";
+        }
+
         private static string Type(string rest)
         {
             string[] parts = rest.Split(' ', 2);
@@ -129,9 +155,15 @@ namespace Example
             return "";
         }
 
-        // A stroke from the mouse pointer (the object holding Paint in 3D's CwPointerMouse) at a world position.
+        // A stroke from the mouse pointer (the object holding Paint in 3D's CwPointerMouse) at a world position; the mouse
+        // stays held (a drag) through later paint, wait and look commands; "paint up" or any other command lifts it.
         private static string Paint(string rest)
         {
+            if (rest == "up")
+            {
+                StandIn.Paint.Lift();
+                return "";
+            }
             float[] xyz = Array.ConvertAll(rest.Split(' ', StringSplitOptions.RemoveEmptyEntries),
                 word => float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out float value) ? value : float.NaN);
             if (xyz.Length != 3 || Array.Exists(xyz, float.IsNaN))
@@ -143,8 +175,7 @@ namespace Example
             {
                 return "nothing to paint with here";
             }
-            StandIn.Paint.Stroke(pointer.gameObject, new Vector3(xyz[0], xyz[1], xyz[2]));
-            return "";
+            return StandIn.Paint.Stroke(pointer.gameObject, new Vector3(xyz[0], xyz[1], xyz[2])) ? "" : "the mouse pointer is off (the input coordinator has not switched to the mouse yet): nothing painted";
         }
     }
 

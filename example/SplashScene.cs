@@ -17,6 +17,7 @@ namespace Example
             Pressable start = Button("StartButton", intro.transform, null);
             OpenFirstScene openFirstScene = start.gameObject.AddComponent<OpenFirstScene>();
             Persistent.Bind(start.ReleaseEvent, _ => openFirstScene.OnClick());
+            Extras.Splash(intro.transform);
         }
     }
 }

@@ -94,10 +94,18 @@ namespace StandIn
     public static class Paint
     {
         private static int s_Seed;
+        private static Vector3? s_Last;
 
-        // A screen hit as the pointer's hit component sends it: to every enabled IHitPoint on the pointer object and its
-        // active children, facing away from the main camera, full pressure.
-        public static void Stroke(GameObject pointerObject, Vector3 position)
+        static Paint()
+        {
+            Player.Resetting += () => s_Last = null;
+        }
+
+        // A drag of the pointer as Paint in 3D connects it: the mouse goes down at the first point (over its screen point)
+        // and stays held until Lift. While the pointer is enabled it sends a hit point at the first point it sees and a
+        // hit line from the previous point at each later one, to every enabled hit receiver on its object and active
+        // children, facing away from the main camera, full pressure. A disabled pointer sends nothing: gives false.
+        public static bool Stroke(GameObject pointerObject, Vector3 position)
         {
             Camera camera = Camera.main;
             Quaternion rotation = Quaternion.identity;
@@ -105,15 +113,47 @@ namespace StandIn
             {
                 Transform view = camera.transform;
                 rotation = Quaternion.LookRotation(position - view.position, view.rotation * Vector3.up);
+                Input.MousePosition = camera.WorldToScreenPoint(position);
+            }
+            if (!Input.MouseHeld(0))
+            {
+                Input.MouseDown(0);
+                s_Last = null;
+            }
+            CwPointer pointer = pointerObject.GetComponent<CwPointerMouse>();
+            if (pointer != null && !pointer.enabled)
+            {
+                s_Last = null;
+                return false;
             }
             s_Seed++;
             foreach (Component component in pointerObject.GetComponentsInChildren<Component>(false))
             {
-                if (component is IHitPoint hit && (!(component is Behaviour behaviour) || behaviour.enabled))
+                if (component is Behaviour behaviour && !behaviour.enabled)
+                {
+                    continue;
+                }
+                if (s_Last.HasValue && component is IHitLine line)
+                {
+                    line.HandleHitLine(false, 0, 1f, s_Seed, s_Last.Value, position, rotation, false);
+                }
+                else if (!s_Last.HasValue && component is IHitPoint hit)
                 {
                     hit.HandleHitPoint(false, 0, 1f, s_Seed, position, rotation);
                 }
             }
+            s_Last = position;
+            return true;
+        }
+
+        // The mouse goes up: the drag ends.
+        public static void Lift()
+        {
+            if (Input.MouseHeld(0))
+            {
+                Input.MouseUp(0);
+            }
+            s_Last = null;
         }
 
         public static IReadOnlyList<PaintStroke> Strokes(CwPaintDecal decal) => decal.Strokes;

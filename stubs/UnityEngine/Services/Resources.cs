@@ -56,6 +56,11 @@ namespace StandIn
 
         public static int Emitted(ParticleSystem system) => system.emitted;
 
+        // The constants last set as the emission rate and the velocity's speed modifier.
+        public static float EmissionRate(ParticleSystem system) => system.rateOverTime.constant;
+
+        public static float SpeedModifier(ParticleSystem system) => system.speedModifier.constant;
+
         public static void Collide(ParticleSystem system, GameObject other, params (Vector3 intersection, Vector3 normal)[] hits)
         {
             List<ParticleCollisionEvent> events = new List<ParticleCollisionEvent>();
