@@ -25,6 +25,9 @@ namespace Tests.Prirevio
         // A static field a stand-in keeps for what only the platform shows (the cursor).
         public static object Get(Type type, string name) => Field(type, name).GetValue(null);
 
+        // A static field, such as a cached singleton.
+        public static void SetStatic(Type type, string name, object value) => Field(type, name).SetValue(null, value);
+
         private static FieldInfo Field(Type type, string name)
         {
             const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;

@@ -6,6 +6,7 @@ using CyreFen;
 using SimpleJSON;
 using StandIn;
 using UnityEngine;
+using Tests.Prirevio;
 using Xunit;
 using State = CyreFen.ScenarioData.State;
 
@@ -31,23 +32,23 @@ namespace Tests.SaveGame
         {
             Player.Reset();
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_Dir);
-            Reflect.Set(typeof(GameSettings), "instance", null);
+            TestUtil.SetStatic(typeof(GameSettings), "instance", null);
             m_First = Scenario(1, false);
             m_Second = Scenario(2, false);
             m_Hub = Scenario(3, true);
             m_Red = Brush("red", true);
             m_Blue = Brush("blue", false);
             GameSettings settings = ScriptableObject.CreateInstance<GameSettings>();
-            Reflect.Set(settings, "allScenarios", new List<ScenarioData> { m_First, m_Second, m_Hub });
-            Reflect.Set(settings, "allBrushes", new List<BrushData> { m_Red, m_Blue });
-            Reflect.Set(settings, "allPaths", new List<PathData> { NewPath(11, m_Second, m_Hub), NewPath(10, m_First, m_Second) });
+            TestUtil.Set(settings, "allScenarios", new List<ScenarioData> { m_First, m_Second, m_Hub });
+            TestUtil.Set(settings, "allBrushes", new List<BrushData> { m_Red, m_Blue });
+            TestUtil.Set(settings, "allPaths", new List<PathData> { NewPath(11, m_Second, m_Hub), NewPath(10, m_First, m_Second) });
             Player.Validate(settings);
             Assets.Register("GameSettings", settings);
         }
 
         public void Dispose()
         {
-            Reflect.Set(typeof(GameSettings), "instance", null);
+            TestUtil.SetStatic(typeof(GameSettings), "instance", null);
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_PreviousDir);
             if (Directory.Exists(m_Dir))
                 Directory.Delete(m_Dir, true);
@@ -75,8 +76,8 @@ namespace Tests.SaveGame
         static ScenarioData Scenario(int id, bool hub)
         {
             ScenarioData scenario = ScriptableObject.CreateInstance<ScenarioData>();
-            Reflect.Set(scenario, "scenarioID", id);
-            Reflect.Set(scenario, "isHubScenario", hub);
+            TestUtil.Set(scenario, "scenarioID", id);
+            TestUtil.Set(scenario, "isHubScenario", hub);
             Player.Validate(scenario);
             return scenario;
         }
@@ -84,8 +85,8 @@ namespace Tests.SaveGame
         static BrushData Brush(string id, bool owned)
         {
             BrushData brush = ScriptableObject.CreateInstance<BrushData>();
-            Reflect.Set(brush, "id", id);
-            Reflect.Set(brush, "owned", owned);
+            TestUtil.Set(brush, "id", id);
+            TestUtil.Set(brush, "owned", owned);
             Player.Validate(brush);
             return brush;
         }
@@ -93,8 +94,8 @@ namespace Tests.SaveGame
         static PathData NewPath(int id, params ScenarioData[] scenarios)
         {
             PathData path = ScriptableObject.CreateInstance<PathData>();
-            Reflect.Set(path, "m_PathID", id);
-            Reflect.Set(path, "m_ScenariosInOrder", scenarios.ToList());
+            TestUtil.Set(path, "m_PathID", id);
+            TestUtil.Set(path, "m_ScenariosInOrder", scenarios.ToList());
             Player.Validate(path);
             return path;
         }
@@ -103,7 +104,7 @@ namespace Tests.SaveGame
         public void FirstLoadWritesDefaultsAndAppliesThemToTheAssets()
         {
             long before = Now();
-            Reflect.Set(m_First, "state", State.Completed);
+            TestUtil.Set(m_First, "state", State.Completed);
 
             UserSaveGame save = Started();
 
@@ -224,10 +225,10 @@ namespace Tests.SaveGame
         public void ScenarioAndBrushProgressIsKeptUnderTheirSaveKeys()
         {
             UserSaveGame save = Started();
-            Reflect.Set(m_Second, "state", State.Completed);
-            Reflect.Set(m_Second, "m_UnlocksTime", 1700000000L);
+            TestUtil.Set(m_Second, "state", State.Completed);
+            TestUtil.Set(m_Second, "m_UnlocksTime", 1700000000L);
             save.SetScenarioData(m_Second);
-            Reflect.Set(m_Blue, "owned", true);
+            TestUtil.Set(m_Blue, "owned", true);
             save.SetBrush(m_Blue, true);
             save.SetScenarioData(Scenario(9, false), true);
 
@@ -236,9 +237,9 @@ namespace Tests.SaveGame
             Assert.Equal("{\"id\":\"blue\",\"owned\":true}", root["brush_blue"]["value"].ToString());
             Assert.True(root["scenario_9"] == null);
 
-            Reflect.Set(m_Second, "state", State.Unrevealed);
-            Reflect.Set(m_Second, "m_UnlocksTime", 0L);
-            Reflect.Set(m_Blue, "owned", false);
+            TestUtil.Set(m_Second, "state", State.Unrevealed);
+            TestUtil.Set(m_Second, "m_UnlocksTime", 0L);
+            TestUtil.Set(m_Blue, "owned", false);
             Started();
             Assert.Equal((State.Completed, 1700000000L, true), (m_Second.CurrentState, m_Second.UnlocksTime.ToUnixTimeSeconds(), m_Blue.Owned));
         }

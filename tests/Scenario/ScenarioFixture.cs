@@ -23,7 +23,7 @@ namespace Tests.Scenario
         protected static void Enter()
         {
             Login();
-            SaveGame.Reflect.Set(GameSettings.Instance, "showSkipVOButton", true);
+            Prirevio.TestUtil.Set(GameSettings.Instance, "showSkipVOButton", true);
             Host.Run("click StartButton");
             Host.Run("wait 3");
             Host.Run("click LoadingContinueButton");
