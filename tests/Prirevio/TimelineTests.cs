@@ -38,8 +38,8 @@ namespace Tests.Prirevio
             Transform home = new GameObject("Home").transform, target = new GameObject("Target").transform;
             Transform stage = new GameObject("Stage").transform, kid = new GameObject("Kid").transform;
             target.parent = home;
-            ExposedTransform kidReference = Set(new ExposedTransform(), "m_ExposedReference", Timelines.Exposed("kid", kid));
-            TransformPlayableAsset move = Clip<TransformPlayableAsset, TransformTrackAsset>(target, "m_Parent", Timelines.Exposed("stage", stage));
+            ExposedTransform kidReference = Set(new ExposedTransform(), "m_ExposedReference", Timelines.Exposed(kid));
+            TransformPlayableAsset move = Clip<TransformPlayableAsset, TransformTrackAsset>(target, "m_Parent", Timelines.Exposed(stage));
             Set(Set(Set(move, "m_SetParent", true), "m_ResetOnPause", true), "m_Children", new List<ExposedTransform> { kidReference, new ExposedTransform() });
 
             Texture2D first = Assets.CreateTexture("A", 1, 1), second = Assets.CreateTexture("B", 1, 1), swapped = Assets.CreateTexture("C", 1, 1);

@@ -23,10 +23,8 @@ namespace UnityEngine.Playables
         private bool m_IncludeStart;
 
         // Set by the host (StandIn.Timelines), as the inspector would.
-        internal DirectorWrapMode m_WrapMode = DirectorWrapMode.None;
         internal bool m_PlayOnAwake = true;
         internal readonly Dictionary<TrackAsset, Object> m_Bindings = new Dictionary<TrackAsset, Object>();
-        internal readonly Dictionary<string, Object> m_References = new Dictionary<string, Object>();
 
         public PlayableAsset playableAsset
         {
@@ -67,10 +65,10 @@ namespace UnityEngine.Playables
             m_State = PlayState.Playing;
         }
 
+        // None, the only wrap mode the game names, stops the director at the end.
         public void Play(PlayableAsset asset, DirectorWrapMode mode)
         {
             playableAsset = asset;
-            m_WrapMode = mode;
             Play();
         }
 
@@ -171,16 +169,7 @@ namespace UnityEngine.Playables
             else
             {
                 Collect(timeline, previous, duration, includeStart, passed);
-                if (m_WrapMode == DirectorWrapMode.Loop && duration > 0)
-                {
-                    current %= duration;
-                    Collect(timeline, 0, current, true, passed);
-                    ended = false;
-                }
-                else
-                {
-                    current = duration;
-                }
+                current = duration;
             }
             m_Time = current;
             Evaluate(current);
@@ -188,7 +177,7 @@ namespace UnityEngine.Playables
             {
                 Notify(pair.Key as INotification, pair.Value);
             }
-            if (ended && m_WrapMode == DirectorWrapMode.None && ReferenceEquals(m_Asset, asset) && m_State == PlayState.Playing)
+            if (ended && ReferenceEquals(m_Asset, asset) && m_State == PlayState.Playing)
             {
                 Stop();
             }

@@ -5,8 +5,6 @@ namespace UnityEngine.Playables
 {
     public enum DirectorWrapMode
     {
-        Hold = 0,
-        Loop = 1,
         None = 2
     }
 
@@ -43,16 +41,11 @@ namespace UnityEngine.Playables
 
     public struct ExposedReference<T> where T : Object
     {
-        // Set by the host (StandIn.Timelines.Exposed): the name looked up in the director, and the fallback.
-        internal string m_Name;
+        // Set by the host (StandIn.Timelines.Exposed): the object the reference points at.
         internal T m_Default;
 
         public T Resolve(IExposedPropertyTable resolver)
         {
-            if (resolver is PlayableDirector director && m_Name != null && director.m_References.TryGetValue(m_Name, out Object value))
-            {
-                return value as T;
-            }
             return m_Default;
         }
     }

@@ -67,19 +67,9 @@ namespace StandIn
             director.m_Bindings[track] = target;
         }
 
-        public static ExposedReference<T> Exposed<T>(string name, T defaultValue = null) where T : Object
+        public static ExposedReference<T> Exposed<T>(T value) where T : Object
         {
-            return new ExposedReference<T> { m_Name = name, m_Default = defaultValue };
-        }
-
-        public static void SetReference(PlayableDirector director, string name, Object value)
-        {
-            director.m_References[name] = value;
-        }
-
-        public static void SetWrapMode(PlayableDirector director, DirectorWrapMode mode)
-        {
-            director.m_WrapMode = mode;
+            return new ExposedReference<T> { m_Default = value };
         }
 
         public static void SetPlayOnAwake(PlayableDirector director, bool playOnAwake)
