@@ -18,8 +18,8 @@ namespace Example
     {
         private static readonly string[] s_SettingsFlags = { "showFPS", "showVersion", "showUserDisplay", "showInGameConsole", "showSkipVOButton", "printSaveDataAfterLoading" };
 
-        // CYREFEN_DEBUG lists the debug flags that are on, comma-separated: GameSettings' flags above, and "framing" for
-        // the camera components' overlays. Unset: version and user display; "none": all off.
+        // CYREFEN_DEBUG lists the debug flags that are on, comma-separated: GameSettings' flags above, "framing" for
+        // the camera components' overlays and "brushSound" for the brush sound's. Unset: version and user display; "none": all off.
         internal static bool Flag(string name)
         {
             string flags = Environment.GetEnvironmentVariable("CYREFEN_DEBUG") ?? "showVersion,showUserDisplay";

@@ -83,7 +83,7 @@ namespace Example
             Set(sound, "m_AccelWarmupSamples", 2);
             Set(sound, "m_VelocityHistoryLength", 100);
             Set(sound, "m_GraphUpdateInterval", 0.1f);
-            Set(sound, "m_ShowDebugInfo", false);
+            Set(sound, "m_ShowDebugInfo", Extras.Flag("brushSound"));
 
             GameObject mandala = new GameObject("MandalaDecal");
             mandala.transform.position = new Vector3(0f, 0f, 2f);
