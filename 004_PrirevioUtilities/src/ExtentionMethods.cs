@@ -213,9 +213,11 @@ namespace Prirevio.Utilities
             if (state)
                 alpha = visibleAlpha;
 
-            // With no fade time the alpha is set at once and the callback runs synchronously.
+            // With no fade time any running tween is completed, then the alpha is set at once and
+            // the callback runs synchronously.
             if (fadeTime == 0)
             {
+                canvasGroup.DOKill(true);
                 canvasGroup.alpha = alpha;
 
                 if (callback != null)

@@ -201,17 +201,17 @@ namespace Prirevio.Utilities
 
         private void OnReturnedToPool(T poolableObject)
         {
-            // With release-on-disable, this deactivation fires OnPoolableDisabled again;
-            // collection checks may then report a double release.
-            poolableObject.gameObject.SetActive(false);
-
+            // Untracked before the deactivation, so the OnPoolableDisabled it fires does not
+            // release the object a second time.
             if (m_ActiveObjects != null)
                 m_ActiveObjects.Remove(poolableObject);
+
+            poolableObject.gameObject.SetActive(false);
         }
 
         private void OnPoolableDisabled(MonoBehaviour monoBehaviour)
         {
-            if (m_ReleaseOnDisable)
+            if (m_ReleaseOnDisable && m_ActiveObjects.Contains(monoBehaviour as T))
             {
                 Release(monoBehaviour as T);
             }

@@ -45,12 +45,13 @@ namespace Tests
         {
             Login();
             Host.Run("click StartButton");
-            Host.Run("wait 3");
+            Assert.DoesNotContain("Setting game state", Printed("wait 14"));
 
             Assert.True(SceneManager.Instance.WaitingForLoadingScreenClick);
             Assert.Contains("LoadingContinueButton [button]", Host.Look());
             Host.Run("click LoadingContinueButton");
-            Host.Run("wait 1");
+            Assert.Contains("Setting game state to Arriving", Printed("wait 1"));
+            Assert.Contains("SubtitleText \"Still Water. A pond at dawn.\"", Host.Look());
 
             Assert.True(SceneManager.Instance.IsSceneLoaded(First.SceneData.SceneName));
             Assert.False(SceneManager.Instance.IsSceneLoaded("SplashScene"));

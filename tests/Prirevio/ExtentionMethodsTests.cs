@@ -75,6 +75,10 @@ namespace Tests.Prirevio
             group.Hide(0.5f);
             group.Show(true, 0.5f);
             Assert.Equal(0f, group.alpha, 4);
+            Player.RunFor(0.1f);
+            group.Hide(0f);
+            Player.RunFor(0.5f);
+            Assert.Equal(0f, group.alpha, 4);
         }
     }
 }

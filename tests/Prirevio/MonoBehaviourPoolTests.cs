@@ -65,10 +65,12 @@ namespace Tests.Prirevio
         }
 
         [Fact]
-        public void DisablingAPooledObjectReleasesIt()
+        public void ReleasingOrDisablingAPooledObjectReturnsItOnce()
         {
             Pool pool = new Pool(m_Prefab, m_Parent, true);
             PoolItem item = pool.Get();
+            pool.Release(pool.Get());
+            Assert.NotSame(pool.Get(), pool.Get());
 
             item.gameObject.SetActive(false);
 

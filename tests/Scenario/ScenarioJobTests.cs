@@ -125,12 +125,14 @@ namespace Tests.Scenario
         public void ExitEarlyReturnsToTheMapWithoutCompleting()
         {
             ToOpeningRitual();
+            Assert.Contains("TutorialIndicator", Host.Look());
             Host.Run("key Escape");
             Host.Run("wait 0.6");
             Host.Run("click ReturnToMapButton");
             Host.Run("wait 1.5");
 
             Assert.True(UI.WorldMapUI.IsVisible());
+            Assert.DoesNotContain("TutorialIndicator", Host.Look());
             Assert.Null(Player.Find("ScenarioManager"));
             Assert.False(Game.IsInScenario());
             Assert.NotEqual(ScenarioData.State.Completed, First.CurrentState);

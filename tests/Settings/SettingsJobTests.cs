@@ -97,16 +97,17 @@ namespace Tests.Settings
         public void AudioLoadsBanksAppliesSavedVolumesAndPairsEachMusicWithItsStop()
         {
             Game.ActiveSaveGame.SetVolume(UserSaveGame.MASTER_VOLUME, 0.4f, true);
+            Game.ActiveSaveGame.SetVolume(UserSaveGame.BRUSH_VOLUME, 0.4f, true);
             string start = Capture(Host.Start);
             Assert.Contains("[Wwise] LoadBank General", start);
             Assert.Contains("[Wwise] SetRTPCValue Master_Volume = 40", start);
+            Assert.Contains("[Wwise] SetRTPCValue BrushSFX_Volume = 40", start);
 
             Login();
             Assert.Contains("PostEvent Play_Chime_", Printed("click Lantern"));
             Host.Run("click StartButton");
-            string toScenario = Printed("wait 3");
-            Assert.Matches("Stop_Theme_Music(.|\\n)*Play_Music_StillWater", toScenario);
-            Host.Run("click LoadingContinueButton");
+            Assert.Contains("Stop_Theme_Music", Printed("wait 3"));
+            Assert.Contains("Play_Music_StillWater", Printed("click LoadingContinueButton"));
             Host.Run("wait 8");
             Host.Run("key Escape");
             Host.Run("wait 1");

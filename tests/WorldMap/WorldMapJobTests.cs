@@ -81,13 +81,13 @@ namespace Tests.WorldMap
             Host.Run("click StartScenarioButton");
             Host.Run("wait 0.25");
             Assert.Contains("LoadingPanel alpha 0.", Host.Look());
-            Assert.Contains("PostEvent Play_Music_StillWater", Printed("wait 3"));
+            Assert.DoesNotContain("PostEvent Play_Music_StillWater", Printed("wait 3"));
 
             Assert.False(UI.WorldMapUI.IsVisible());
             Assert.True(SceneManager.Instance.IsSceneLoaded(StillWater.SceneData.SceneName));
             Assert.False(SceneManager.Instance.IsSceneLoaded("SplashScene"));
             Assert.Contains("LoadingContinueButton [button]", Host.Look());
-            Host.Run("click LoadingContinueButton");
+            Assert.Contains("PostEvent Play_Music_StillWater", Printed("click LoadingContinueButton"));
             Host.Run("wait 1");
             Assert.Null(Player.Find("LoadingPanel"));
             Assert.Contains("ArrivingSigil <sigil_mountain>", Host.Look());
@@ -155,7 +155,8 @@ namespace Tests.WorldMap
             Host.Run("wait 3");
             Assert.Contains("EndText \"Thank you for walking with us.\"", Host.Look());
             Assert.Null(Player.Find("JoinButton"));
-            Host.Run("click RestartButton");
+            Assert.Contains("Resume_VO", Printed("click RestartButton"));
+            Assert.False(Game.IsGamePaused);
             Host.Run("wait 2");
             Assert.True(SceneManager.Instance.IsSceneLoaded("SplashScene"));
             Assert.False(SceneManager.Instance.IsSceneLoaded("EndGameScene"));

@@ -59,6 +59,7 @@ namespace CyreFen
             SetSFXVolume(GameManager.Instance.ActiveSaveGame.GetVolume("sfx_volume"));
             SetVoiceoverVolume(GameManager.Instance.ActiveSaveGame.GetVolume("voiceover_volume"));
             SetAmbienceVolume(GameManager.Instance.ActiveSaveGame.GetVolume("ambience_volume"));
+            SetBrushSFXVolume(GameManager.Instance.ActiveSaveGame.GetVolume("brush_volume"));
             GameManager.Instance.onGamePausedEvent.AddListener(OnGamePaused);
         }
 

@@ -6,6 +6,8 @@ namespace CyreFen
 	{
 		public void Restart()
 		{
+			// The end scene is reached paused (WorldMapUI.OnBackPressed), so play resumes here.
+			GameManager.Instance.ResumeGame();
 			SceneManager.Instance.LoadScene(GameSettings.Instance.SplashScreenSceneData);
 		}
 	}

@@ -56,12 +56,15 @@ namespace CyreFen
         }
 
         /// <summary>
-        /// Waits for the game to start and for any arrival/leaving panel already on screen to
-        /// close, so the scenario never starts underneath it.
+        /// Waits for the game to start, for the loading screen's click and for any arrival/leaving
+        /// panel already on screen to close, so the scenario never starts underneath them.
         /// </summary>
         private IEnumerator Start()
         {
-            while (GameManager.Instance == null || !GameManager.Instance.IsGameStarted)
+            // The loading screen asks for its click only after this scene is activated, so its
+            // flag is read from the next frame on.
+            yield return null;
+            while (GameManager.Instance == null || !GameManager.Instance.IsGameStarted || SceneManager.Instance.WaitingForLoadingScreenClick)
             {
                 yield return null;
             }
@@ -121,6 +124,7 @@ namespace CyreFen
             m_CurrentGameState = GameState.None;
             m_TimelineManager.ResetPlayableAsset();
             m_TimelineManager.OnHideSubtitleImmediately();
+            OnHideTutorial();
             // Runs while m_FirstBrushPickedUp still holds the old run's value and the timeline is
             // already reset, before the flag is cleared below.
             SetCurrentBrush(null);
