@@ -122,9 +122,31 @@ namespace Example
             {
                 return "no active object named " + name;
             }
+            FullScreenUIPanel cover = Cover(target);
+            if (cover != null)
+            {
+                return name + " is covered by " + cover.name;
+            }
             pointer(target);
             return "";
         }
+
+        // As Unity's graphic raycaster decides, the topmost canvas under the pointer takes the event: the active
+        // full-screen panel that blocks raycasts on the highest canvas above the target's (any canvas, for a world object).
+        private static FullScreenUIPanel Cover(GameObject target)
+        {
+            FullScreenUIPanel cover = null;
+            foreach (FullScreenUIPanel panel in UnityEngine.Object.FindObjectsByType<FullScreenUIPanel>(FindObjectsSortMode.None))
+            {
+                if (panel.gameObject.activeInHierarchy && panel.GetComponentInParent<CanvasGroup>()?.blocksRaycasts != false && SortingOrder(panel.gameObject) > SortingOrder(cover != null ? cover.gameObject : target))
+                {
+                    cover = panel;
+                }
+            }
+            return cover;
+        }
+
+        private static int SortingOrder(GameObject go) => go.transform.GetComponentInParent<Canvas>()?.sortingOrder ?? int.MinValue;
 
         // Drags a slider to a value, as the player's pointer would: its On Value Changed runs.
         private static string Slide(string rest)

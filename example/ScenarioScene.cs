@@ -36,8 +36,8 @@ namespace Example
             ScenarioTimelines.BindScenario(timelineObject, manager, timeline, timelineObject.AddComponent<SubtitleManager>());
             Set(manager, "m_TimelineManager", timeline);
 
-            // The controls show only while the scenario runs (a state other than None).
-            Canvas canvas = Canvas("ScenarioCanvas", 5);
+            // The controls show only while the scenario runs (a state other than None), above the arriving/leaving panel.
+            Canvas canvas = Canvas("ScenarioCanvas", 15);
             RectTransform controls = Ui("ScenarioControls", canvas.transform);
             controls.gameObject.SetActive(false);
             ShowInGameState show = canvas.gameObject.AddComponent<ShowInGameState>();

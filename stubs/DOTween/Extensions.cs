@@ -172,8 +172,8 @@ namespace DG.Tweening
             return Tweens.Vector(target, duration, () => target.localScale, v => target.localScale = v, endValue, false);
         }
 
-        // Moves the local position through vibrato points a second, each a random turn (UnityEngine.Random, so runs
-        // repeat) away from the last, shrinking to nothing with fadeOut, and ends back at the start position.
+        // Moves the local position through vibrato points a second, each a random turn (UnityEngine.Random) away
+        // from the last, shrinking to nothing with fadeOut, and ends back at the start position.
         public static Tweener DOShakePosition(this Transform target, float duration, Vector3 strength, int vibrato = 10, float randomness = 90, bool snapping = false, bool fadeOut = true, ShakeRandomnessMode randomnessMode = ShakeRandomnessMode.Full)
         {
             Tweener tween = new ValueTweener(target, duration, () =>

@@ -22,6 +22,11 @@ namespace Tests
             string screen = Host.Look();
             Assert.Contains("OfflineButton [button]", screen);
             Assert.Contains("OnlineButton [button]", screen);
+
+            Assert.Equal("MapButton is covered by LoginPanel", Host.Run("click MapButton"));
+            Assert.Equal("StartButton is covered by LoginPanel", Host.Run("click StartButton"));
+            Host.Run("wait 3");
+            Assert.False(SceneManager.Instance.IsAnyScenarioLoaded());
         }
 
         [Fact]
@@ -49,6 +54,7 @@ namespace Tests
 
             Assert.True(SceneManager.Instance.WaitingForLoadingScreenClick);
             Assert.Contains("LoadingContinueButton [button]", Host.Look());
+            Assert.Equal("Bell is covered by LoadingPanel", Host.Run("click Bell"));
             Host.Run("click LoadingContinueButton");
             Assert.Contains("Setting game state to Arriving", Printed("wait 1"));
             Assert.Contains("SubtitleText \"Still Water. A pond at dawn.\"", Host.Look());

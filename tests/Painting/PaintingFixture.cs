@@ -51,7 +51,7 @@ namespace Tests.Painting
         protected static void HoldBrush(int index, string brush = "RoundBrush(Clone)")
         {
             Enter(index);
-            Host.Run("wait 11");
+            Host.Run("wait 12");
             Host.Run("click Bell");
             Host.Run("wait 3");
             Host.Run("click " + brush);

@@ -17,7 +17,7 @@ namespace Tests.Painting
         public void StrokesOnTheSurfaceReachThePainterWithTheHeldBrushOnly()
         {
             Enter(0);
-            Host.Run("wait 11");
+            Host.Run("wait 12");
             Assert.Contains("PaintPointer input None brush radius 0", Host.Look());
             Host.Run("click Bell");
             Host.Run("wait 3");

@@ -35,10 +35,7 @@ namespace Tests.Scenario
         public void OpeningRitualWaitsForTheBellWhichOpensTheContainerAndBringsTheBrushesOneByOne()
         {
             Enter();
-            string tap = Printed("click Bell");
-            Assert.Contains("Play_Bell_Tap", tap);
-            Assert.DoesNotContain("Play_Bell_Ring", tap);
-
+            Assert.Equal("Bell is covered by ArrivingLeavingPanel", Host.Run("click Bell"));
             Host.Run("click SkipButton");
             Until(() => Timeline.TimeLineIsPaused, 3f);
             Host.Run("wait 2");
@@ -54,6 +51,9 @@ namespace Tests.Scenario
             Assert.Equal(PlayState.Playing, Director.state);
             Until(() => InSlot(1).gameObject.activeSelf, 1.3f);
             Until(() => State == GameState.Painting, 1f);
+            string tap = Printed("click Bell");
+            Assert.Contains("Play_Bell_Tap", tap);
+            Assert.DoesNotContain("Play_Bell_Ring", tap);
         }
 
         [Fact]

@@ -154,9 +154,9 @@ namespace Tests.Settings
             Assert.NotEqual(swing, lantern.localEulerAngles);
             Assert.NotEqual(bob, hint.position);
             Assert.NotEqual(pulse, Player.Find("StartButton").transform.localScale.x);
-            Assert.Contains("OpenURL: https://cyrefen.example/about", Printed("click WebsiteButton"));
 
             Login();
+            Assert.Contains("OpenURL: https://cyrefen.example/about", Printed("click WebsiteButton"));
             Host.Run("click MapButton");
             Host.Run("wait 1");
             Assert.True(UI.WorldMapUI.IsVisible());

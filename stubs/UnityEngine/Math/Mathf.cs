@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (Unity engine): Mathf, Random (fixed seed so runs repeat) and Debug (writes to the console). Not the real library.
+// Stand-in for UnityEngine (Unity engine): Mathf, Random (seeded from the clock at each start, as Unity does) and Debug (writes to the console). Not the real library.
 using System;
 
 namespace UnityEngine
@@ -36,11 +36,11 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random s_Random = new System.Random(12345);
+        static System.Random s_Random = new System.Random((int)DateTime.Now.Ticks);
 
         static Random()
         {
-            StandIn.Player.Resetting += () => s_Random = new System.Random(12345);
+            StandIn.Player.Resetting += () => s_Random = new System.Random((int)DateTime.Now.Ticks);
         }
 
         public static float Range(float minInclusive, float maxInclusive)
