@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (Unity engine): Mathf, Random (seeded from the clock at each start, as Unity does) and Debug (writes to the console). Not the real library.
+// Stand-in for UnityEngine (Unity engine): Mathf, Random (seeded from the clock when the player starts, as Unity does) and Debug (writes to the console). Not the real library.
 using System;
 
 namespace UnityEngine
@@ -36,12 +36,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random s_Random = new System.Random((int)DateTime.Now.Ticks);
-
-        static Random()
-        {
-            StandIn.Player.Resetting += () => s_Random = new System.Random((int)DateTime.Now.Ticks);
-        }
+        static readonly System.Random s_Random = new System.Random((int)DateTime.Now.Ticks);
 
         public static float Range(float minInclusive, float maxInclusive)
         {
