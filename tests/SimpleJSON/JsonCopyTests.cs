@@ -17,6 +17,21 @@ namespace Tests
         }
 
         [Fact]
+        public void ACopySharesNoNodeWithItsSourceAndKeepsNulls()
+        {
+            const string text = "{\"o\":{\"v\":1},\"a\":[\"x\"],\"n\":null}";
+            JSONNode source = JSON.Parse(text);
+
+            JSONNode copy = JSON.Copy(source);
+            copy["o"]["v"].Value = "2";
+            copy["a"][0].Value = "y";
+
+            Assert.Equal(text, source.ToString());
+            Assert.Equal("{\"o\":{\"v\":2},\"a\":[\"y\"],\"n\":null}", copy.ToString());
+            Assert.Equal(JSONNodeType.NullValue, JSON.Copy(source["n"]).Tag);
+        }
+
+        [Fact]
         public void CopyToMergesObjectsByKeyAndArraysByPosition()
         {
             JSONNode target = JSON.Parse("{\"keep\":1,\"o\":{\"x\":1},\"arr\":[1,{\"z\":2},3]}");

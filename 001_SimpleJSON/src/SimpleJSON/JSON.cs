@@ -27,6 +27,8 @@ namespace SimpleJSON
                     return new JSONNumber(0);
                 case JSONNodeType.Boolean:
                     return new JSONBool(false);
+                case JSONNodeType.NullValue:
+                    return new JSONNull();
                 case JSONNodeType.None:
                 case JSONNodeType.Custom:
                 default:
@@ -36,13 +38,14 @@ namespace SimpleJSON
 
         public static JSONNode Copy(JSONNode jsonNode)
         {
-            if (jsonNode == null)
+            // A JSON null compares equal to null too, so only a missing reference gives null here.
+            if (jsonNode is null)
                 return null;
 
             // A null here means the source kind has no empty counterpart, and the copy is
             // abandoned.
             JSONNode node = CreateJSONNodeByTag(jsonNode.Tag);
-            if (node == null)
+            if (node is null)
                 return null;
 
             CopyTo(node, jsonNode);
@@ -62,9 +65,10 @@ namespace SimpleJSON
                     JSONNode child = sourceJsonNode[k];
                     if (child.IsArray || child.IsObject)
                     {
-                        // An existing container at the target slot is reused and filled
-                        // recursively rather than replaced, so nested merges keep prior content.
-                        if(targetJsonNode[k] == null)
+                        // An existing container of the same kind at the target slot is reused and
+                        // filled recursively rather than replaced, so nested merges keep prior
+                        // content; a leaf or other kind there is replaced.
+                        if(targetJsonNode[k].Tag != child.Tag)
                         {
                             if (child.IsArray)
                                 targetJsonNode[k] = new JSONArray();
@@ -75,9 +79,8 @@ namespace SimpleJSON
                     }
                     else
                     {
-                        // Plain values are assigned as the source child node itself rather than
-                        // recreated.
-                        targetJsonNode[k] = child;
+                        // Plain values are copied, so the target shares no node with the source.
+                        targetJsonNode[k] = Copy(child);
                     }
                 }
             }
@@ -91,7 +94,7 @@ namespace SimpleJSON
                     {
                         // Same reuse rule as for object members, matched by position instead of by
                         // key.
-                        if (targetJsonNode[i] == null)
+                        if (targetJsonNode[i].Tag != child.Tag)
                         {
                             if (child.IsArray)
                                 targetJsonNode[i] = new JSONArray();
@@ -102,7 +105,7 @@ namespace SimpleJSON
                     }
                     else
                     {
-                        targetJsonNode[i] = child;
+                        targetJsonNode[i] = Copy(child);
                     }
                 }
             }
