@@ -95,6 +95,9 @@ namespace Tests.Prirevio
             manager.SaveObject("b", null);
             Assert.Equal("{\"a\":{\"new\":2},\"b\":{}}", manager.LoadObject().ToString());
             Assert.Same(held, manager.LoadObject("a"));
+            held["new"] = 3;
+            manager.SaveObject("a", held);
+            Assert.Equal("{\"new\":3}", manager.LoadObject("a").ToString());
 
             manager.SaveToFile();
             manager.SaveObject(new[] { "c", "" }, JSON.Parse("{\"v\":1}"));

@@ -68,6 +68,13 @@ namespace Tests.Prirevio
             Assert.False(Prefs.SetInt("i", 9));
             Prefs.SetString("s", "now");
             Assert.Equal(new[] { "i=9", "s=now" }, s_Events);
+
+            // A value still in the buffer gives way to an immediate write, also at the next Save.
+            Prefs.SetInt("i", 1);
+            Prefs.SetInt("i", 2, true);
+            Assert.Equal(2, Prefs.GetInt("i"));
+            Prefs.Save();
+            Assert.Equal(2, PlayerPrefs.GetInt("i"));
         }
 
         [Fact]

@@ -79,7 +79,10 @@ namespace Tests.Prirevio
         [Fact]
         public void AnAnimatedOffsetMovesOverItsDuration()
         {
-            GameObject go = Button<Pressable>("Button", out _, 0.2f).gameObject;
+            Pressable button = Button<Pressable>("Button", out _, 0.2f);
+            string hovering = "m_DefaultVisualState.m_BackgroundImageVisual.m_HoveringVisuals.";
+            Set(Set(button, hovering + "m_Offset", new Vector3(0f, 3f, 0f)), hovering + "m_OffsetAnimationDuration", 0.4f);
+            GameObject go = button.gameObject;
             RectTransform rect = (RectTransform)go.transform;
             go.SetActive(true);
 
@@ -90,6 +93,12 @@ namespace Tests.Prirevio
             Near(new Vector3(0f, -5f, 0f), rect.anchoredPosition3D);
             Pointer.Up(go);
             Near(Vector3.zero, rect.anchoredPosition3D);
+
+            // A press during the slower hover offset stops it, so it cannot end at the hover offset.
+            Pointer.Enter(go);
+            Pointer.Down(go);
+            Player.RunFor(0.5f);
+            Near(new Vector3(0f, -5f, 0f), rect.anchoredPosition3D);
         }
 
         [Fact]
@@ -178,6 +187,11 @@ namespace Tests.Prirevio
 
             group.Select(2);
             Assert.Equal(new[] { false, false, true }, States(options));
+
+            // Before a required group has any selection, null selects nothing.
+            SelectableGroup fresh = Set(Inactive("Fresh").AddComponent<SelectableGroup>(), "m_Selectables", new List<Selectable>(options));
+            Set(fresh, "m_RequireSelection", true).Select(null);
+            Assert.Null(fresh.CurrentSelectable);
         }
 
         [Fact]

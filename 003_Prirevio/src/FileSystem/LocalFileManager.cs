@@ -84,7 +84,13 @@ namespace Prirevio.FileSystem
                 targetNode = parentNode;
             }
 
-            if (targetNode != null)
+            // A section loaded with LoadObject and saved back is the target itself, so it is only
+            // marked dirty, as the root is above.
+            if (targetNode == jsonNode)
+            {
+                m_IsDirty = true;
+            }
+            else if (targetNode != null)
             {
                 // The target is cleared and refilled instead of replaced, so references other code
                 // holds to this node stay valid and see the new contents.

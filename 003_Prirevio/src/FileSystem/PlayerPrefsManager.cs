@@ -163,7 +163,11 @@ namespace Prirevio.FileSystem
             if (!saveImmediately)
                 m_ChangedData[key] = new SaveGameIntVariable(value);
             else
+            {
+                // The immediate write wins over a value still waiting in the buffer.
+                m_ChangedData.Remove(key);
                 PlayerPrefs.SetInt(key, value);
+            }
 
             VariableChangedEvent?.Invoke(key, value);
             return true;
@@ -179,7 +183,10 @@ namespace Prirevio.FileSystem
             if (!saveImmediately)
                 m_ChangedData[key] = new SaveGameFloatVariable(value);
             else
+            {
+                m_ChangedData.Remove(key);
                 PlayerPrefs.SetFloat(key, value);
+            }
 
             VariableChangedEvent?.Invoke(key, value);
         }
@@ -193,7 +200,10 @@ namespace Prirevio.FileSystem
             if (!saveImmediately)
                 m_ChangedData[key] = new SaveGameStringVariable(value);
             else
+            {
+                m_ChangedData.Remove(key);
                 PlayerPrefs.SetString(key, value);
+            }
             
             VariableChangedEvent?.Invoke(key, value);
         }
@@ -210,7 +220,10 @@ namespace Prirevio.FileSystem
             if (!saveImmediately)
                 m_ChangedData[key] = new SaveGameIntVariable(v);
             else
+            {
+                m_ChangedData.Remove(key);
                 PlayerPrefs.SetInt(key, v);
+            }
             
             VariableChangedEvent?.Invoke(key, value);
         }
@@ -226,7 +239,10 @@ namespace Prirevio.FileSystem
             if (!saveImmediately)
                 m_ChangedData[key] = new SaveGameStringVariable(htmlString);
             else
+            {
+                m_ChangedData.Remove(key);
                 PlayerPrefs.SetString(key, htmlString);
+            }
             
             VariableChangedEvent?.Invoke(key, value);
         }
@@ -244,7 +260,10 @@ namespace Prirevio.FileSystem
             if (!saveImmediately)
                 m_ChangedData[key] = new SaveGameStringVariable(datum);
             else
+            {
+                m_ChangedData.Remove(key);
                 PlayerPrefs.SetString(key, datum);
+            }
             
             VariableChangedEvent?.Invoke(key, value);
         }

@@ -62,16 +62,21 @@ namespace Prirevio.UIUtilities
             }
 
             /// <summary>
-            /// Turning a state off does nothing here; only the state being turned on moves and
-            /// scales the shared RectTransform, so the last activated state decides where it ends
-            /// up.
+            /// Turning a state off only stops its running tweens; only the state being turned on
+            /// moves and scales the shared RectTransform, so the last activated state decides where
+            /// it ends up.
             /// </summary>
             public virtual void SetActive(bool state)
             {
                 // With no RectTransform, or when deactivating, nothing moves and no tween is
-                // started or killed.
+                // started. A deactivated state's tweens are killed without completing, so they
+                // cannot snap a shared element to this state's look after another state took over.
                 if (m_RectTransform == null || !state)
                 {
+                    m_OffsetTween?.Kill();
+                    m_OffsetTween = null;
+                    m_ScaleTween?.Kill();
+                    m_ScaleTween = null;
                     return;
                 }
 

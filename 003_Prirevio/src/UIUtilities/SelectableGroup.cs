@@ -110,9 +110,10 @@ namespace Prirevio.UIUtilities
             // Never Deselect if RequireSelection is true, keep current selected one
             if (m_RequireSelection == true && selectable == null)
             {
-                // Re-applies the current one, which turns a deselect click back into selected; if
-                // there is none yet, this recurses without end.
-                Select(m_CurrentSelectable);
+                // Re-applies the current one, which turns a deselect click back into selected; with
+                // none yet there is nothing to keep.
+                if (m_CurrentSelectable != null)
+                    Select(m_CurrentSelectable);
                 return;
             }
 
