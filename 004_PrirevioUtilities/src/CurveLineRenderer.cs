@@ -149,9 +149,8 @@ namespace Prirevio.Utilities
 
             for (int i = 0; i < m_NumberOfPoints; ++i)
             {
-                // Samples t evenly from 0 to 1 inclusive; with one point this divides by zero,
-                // giving NaN at t = 0.
-                float percentage = (float)i / (m_NumberOfPoints - 1);
+                // Samples t evenly from 0 to 1 inclusive; a single point sits at t = 0.
+                float percentage = m_NumberOfPoints > 1 ? (float)i / (m_NumberOfPoints - 1) : 0f;
                 Vector3 position = m_Curve.GetPosition(percentage);
                 bool break_ = false;
 

@@ -36,10 +36,11 @@ namespace Prirevio.Utilities
 
         public static string SanitizeFilename(this string str)
         {
-            // Inside the brackets " -/" is a range from space to '/', so characters in that range,
-            // such as '!', '#' and '.', are kept as well as letters, digits and '_'.
-            Regex regex = new Regex(@"[^a-zA-Z0-9 -/_]");
-            return regex.Replace(str, "");
+            // Letters, digits, spaces, '-', '/', '_' and '.' are kept, so a name can hold folders
+            // and an extension; runs of dots (and a '/' after them) are then removed, so the
+            // result cannot step up out of the folder it is resolved in.
+            Regex regex = new Regex(@"[^a-zA-Z0-9 \-/_.]");
+            return Regex.Replace(regex.Replace(str, ""), @"\.{2,}/?", "");
         }
 
         private static string[] s_TokenBrackets = new string[] {"[", "]"};
@@ -121,9 +122,9 @@ namespace Prirevio.Utilities
 
                     nextKeylessIndex++;
 
-                    // Once the last keyless value is used, the rest of the string is copied as it
-                    // is, so later named tokens are not replaced either.
-                    if(nextKeylessIndex >= keylessTokens.Length)
+                    // Once the last keyless value is used and there are no named tokens, the rest
+                    // of the string is copied as it is; named tokens later on are still replaced.
+                    if(nextKeylessIndex >= keylessTokens.Length && (tokens == null || tokens.Count == 0))
                     {
                         // Append the string up until the end
                         newString.Append(str.Substring(currentIndex, str.Length - currentIndex));
@@ -135,11 +136,14 @@ namespace Prirevio.Utilities
                     // Keep it highlighted to indicate an error occurred (token is not being replaced because no replacement was provided)
                     newString.Append(s_TokenBrackets[0] + token + s_TokenBrackets[1]);
 
-                    // Append the string up until the end
-                    newString.Append(str.Substring(currentIndex, str.Length - currentIndex));
-                    // The first token with no replacement stops parsing; it and everything after
-                    // it are left as they are.
-                    done = true;
+                    // A token with no replacement is left as it is. With no named tokens nothing
+                    // after it can be replaced, so the rest is copied and parsing stops.
+                    if (tokens == null || tokens.Count == 0)
+                    {
+                        // Append the string up until the end
+                        newString.Append(str.Substring(currentIndex, str.Length - currentIndex));
+                        done = true;
+                    }
                 }
             }
 
@@ -298,9 +302,9 @@ namespace Prirevio.Utilities
             for (var i = 0; i < objectCorners.Length; i++)
             {
                 tempScreenSpaceCorner = camera.WorldToScreenPoint(objectCorners[i]); // Transform world space position of corner to screen space
-                // A Vector3 goes to Rect.Contains as a Vector2, so z is ignored and a corner
-                // behind the camera can still count as visible.
-                if (screenBounds.Contains(tempScreenSpaceCorner)) // If the corner is inside the screen
+                // Rect.Contains ignores z, so a corner behind the camera (negative depth) is
+                // ruled out first.
+                if (tempScreenSpaceCorner.z > 0f && screenBounds.Contains(tempScreenSpaceCorner)) // If the corner is inside the screen
                 {
                     visibleCorners++;
                 }

@@ -127,8 +127,8 @@ namespace Prirevio.Utilities
             if (m_ActiveObjects == null)
                 return null;
 
-            // First() throws on an empty set instead of returning null.
-            return m_ActiveObjects.First();
+            // Null when no object is handed out.
+            return m_ActiveObjects.FirstOrDefault();
         }
 
         public void SetPrefab(T prefab)
@@ -193,6 +193,10 @@ namespace Prirevio.Utilities
 
         private void OnTakeFromPool(T poolableObject)
         {
+            // Without a prefab nothing was created, and Get hands out the null.
+            if (poolableObject == null)
+                return;
+
             poolableObject.gameObject.SetActive(true);
 
             if (m_ActiveObjects != null)

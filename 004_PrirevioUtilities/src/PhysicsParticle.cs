@@ -27,9 +27,8 @@ namespace Prirevio.Utilities
         {
             m_Transform = GetComponent<Transform>();
 
-            // The start position is taken in world space but applied later as localPosition, so
-            // the two only match when the parent has no offset.
-            SetStartPosition(m_Transform.position);
+            // The start position is taken in local space, as Animate applies it as localPosition.
+            SetStartPosition(m_Transform.localPosition);
         }
 
         private void Update()

@@ -70,9 +70,9 @@ namespace Prirevio.Utilities
                     }
                 }
 
-                // A non-null Parent is applied even when SetParent is off; SetParent decides only
-                // whether it gets restored.
-                if (m_Parent != null)
+                // Parent is applied only when SetParent is on, the same case in which the old
+                // parent is kept and restored.
+                if (m_SetParent && m_Parent != null)
                 {
                     m_Transform.parent = m_Parent;
                 }

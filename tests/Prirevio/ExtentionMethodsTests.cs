@@ -20,6 +20,7 @@ namespace Tests.Prirevio
             Assert.Equal("Hi", "Hi".Abbreviate(5));
             Assert.Equal("bold and plain", "<b>bold</b> and <i>plain</i>".SanitizeHTML());
             Assert.Equal("save_1.json", "save_1?:<>|.json".SanitizeFilename());
+            Assert.Equal("saves/its mine.json", "../saves/it's \"mine\".json".SanitizeFilename());
         }
 
         [Fact]
@@ -29,7 +30,8 @@ namespace Tests.Prirevio
 
             Assert.Equal("Ada has 3 of 4", "[name] has [n] of [m]".ReplaceTokens(names, 3, 4));
             Assert.Equal("a <i>[x]</i> b 2 [name]", "a [x] b [y] [name]".ReplaceTokens(null, null, 2));
-            Assert.Equal("Ada [x] and [name]", "[name] [x] and [name]".ReplaceTokens(names));
+            Assert.Equal("Ada [x] and Ada", "[name] [x] and [name]".ReplaceTokens(names));
+            Assert.Equal("1 then Ada", "[n] then [name]".ReplaceTokens(names, 1));
             Assert.Equal("open [ bracket", "open [ bracket".ReplaceTokens(names));
             Assert.Null(((string)null).ReplaceTokens(names));
         }

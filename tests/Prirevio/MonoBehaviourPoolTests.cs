@@ -52,6 +52,7 @@ namespace Tests.Prirevio
             Pool pool = new Pool(m_Prefab, m_Parent, false);
             PoolItem[] items = { pool.Get(), pool.Get(), pool.Get() };
             pool.ReleaseAll();
+            Assert.Null(pool.GetFirstActiveObject());
             Assert.All(items, item => Assert.False(item.gameObject.activeSelf));
             Array.ForEach(items, item => pool.Get());
             Assert.All(items, item => Assert.True(item.gameObject.activeSelf));

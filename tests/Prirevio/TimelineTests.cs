@@ -41,6 +41,9 @@ namespace Tests.Prirevio
             ExposedTransform kidReference = Set(new ExposedTransform(), "m_ExposedReference", Timelines.Exposed(kid));
             TransformPlayableAsset move = Clip<TransformPlayableAsset, TransformTrackAsset>(target, "m_Parent", Timelines.Exposed(stage));
             Set(Set(Set(move, "m_SetParent", true), "m_ResetOnPause", true), "m_Children", new List<ExposedTransform> { kidReference, new ExposedTransform() });
+            Transform still = new GameObject("Still").transform;
+            still.parent = home;
+            Clip<TransformPlayableAsset, TransformTrackAsset>(still, "m_Parent", Timelines.Exposed(stage));
 
             Texture2D first = Assets.CreateTexture("A", 1, 1), second = Assets.CreateTexture("B", 1, 1), swapped = Assets.CreateTexture("C", 1, 1);
             Material[] materials = { Assets.CreateMaterial("A", first), Assets.CreateMaterial("B", second) };
@@ -67,7 +70,7 @@ namespace Tests.Prirevio
             Assert.True(target.parent == home && materials[0].mainTexture == first && filter.sharedMesh == original);
 
             Player.RunFor(0.2f);
-            Assert.True(target.parent == stage && kid.parent == target);
+            Assert.True(target.parent == stage && kid.parent == target && still.parent == home);
             Assert.True(materials[0].mainTexture == swapped && materials[1].mainTexture == second && filter.sharedMesh == mesh);
             Assert.Equal(3, Services.AnimatorParameter(animator, "Pose"));
             Assert.Equal(PlayState.Paused, bound.state);

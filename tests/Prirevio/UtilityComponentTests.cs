@@ -109,7 +109,9 @@ namespace Tests.Prirevio
         public void AParticleFliesUnderGravityAndDragThenTurnsOffAndCanReplay()
         {
             GameObject go = Inactive("Leaf");
-            go.transform.position = new Vector3(1f, 1f, 0f);
+            go.transform.parent = new GameObject("Branch").transform;
+            go.transform.parent.position = new Vector3(2f, 0f, 0f);
+            go.transform.localPosition = new Vector3(1f, 1f, 0f);
             PhysicsParticle particle = Set(go.AddComponent<PhysicsParticle>(), "m_Duration", 0.5f);
             Set(Set(particle, "m_ForceX", new Vector2(0.05f, 0.05f)), "m_ForceY", new Vector2(3f, 3f));
             go.SetActive(true);
@@ -117,16 +119,16 @@ namespace Tests.Prirevio
 
             particle.Animate();
             Player.Frame();
-            Near(new Vector3(1f + (0.05f - dt) * dt, 1f + (3f - dt) * dt, 0f), go.transform.position);
+            Near(new Vector3(3f + (0.05f - dt) * dt, 1f + (3f - dt) * dt, 0f), go.transform.position);
             Player.RunFor(0.2f);
             float stoppedX = go.transform.position.x;
             Player.RunFor(0.1f);
-            Assert.True(stoppedX > 1f && stoppedX == go.transform.position.x);
+            Assert.True(stoppedX > 3f && stoppedX == go.transform.position.x);
             Player.RunFor(0.3f);
             Assert.False(go.activeSelf);
 
             particle.Animate();
-            Assert.True(go.activeSelf && go.transform.position == new Vector3(1f, 1f, 0f));
+            Assert.True(go.activeSelf && go.transform.position == new Vector3(3f, 1f, 0f));
         }
 
         [Fact]
