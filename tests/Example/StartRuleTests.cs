@@ -80,6 +80,13 @@ namespace Tests
             Assert.False(faded.IsVisible());
             faded.Show(true, true);
             Assert.True(faded.IsVisible() && group.alpha == 1f);
+
+            // A show while the hide still runs stops the hide.
+            faded.Hide(false, true);
+            Host.Run("wait 0.25");
+            faded.Show(false, true);
+            Host.Run("wait 1");
+            Assert.True(faded.IsVisible() && group.alpha == 1f);
         }
 
         [Fact]
@@ -95,6 +102,15 @@ namespace Tests
             Assert.False(UI.SettingsUIPanel.IsVisible());
             Assert.True(UI.WorldMapUI.IsVisible());
 
+            UI.OnVignettePressed();
+            Host.Run("wait 1");
+            Assert.False(UI.WorldMapUI.IsVisible());
+
+            // A panel unsubscribed while shown leaves the stack, so the vignette reaches the one below.
+            UI.WorldMapUI.Show();
+            Host.Run("click SettingsButton");
+            Host.Run("wait 1");
+            UI.UnsubscribeFullScreenUIPanel(UI.SettingsUIPanel);
             UI.OnVignettePressed();
             Host.Run("wait 1");
             Assert.False(UI.WorldMapUI.IsVisible());

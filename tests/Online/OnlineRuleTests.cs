@@ -45,6 +45,29 @@ namespace Tests.Online
             Assert.True(Check(Game.FirebaseManager.CheckUsernameIsUnique("Renata", Result)));
         }
 
+        [Fact]
+        public void AFailedReadOrLoginRemovesNoPlayerAndPlaysOffline()
+        {
+            SignUpAndRestart();
+            AddPlayer("ren", Record("Ren"));
+            string id = Me, server = File.ReadAllText(DatabaseFile);
+
+            // An unreadable server fails the checks but removes no one.
+            File.WriteAllText(DatabaseFile, "{ unreadable");
+            Assert.False(Check(Game.FirebaseManager.CheckPlayerExistsInGroup(id, Code, Result)));
+            File.WriteAllText(DatabaseFile, server);
+            Assert.Equal(id, Me);
+            Assert.Equal(id, (string)JsonNode.Parse(File.ReadAllText(SaveFile))["player_id"]["value"]);
+
+            // A failed sign-in plays offline and validates nothing afterwards.
+            Prirevio.TestUtil.Set(Game.FirebaseManager, "m_AuthReference", null);
+            Host.Run("click OnlineButton");
+            Host.Run("wait 0.5");
+            Assert.True(Game.IsGameStarted);
+            Assert.Equal(GameSettings.PlayMode.Offline, Game.PlayMode);
+            Assert.Empty(Game.OtherPlayers);
+        }
+
         private bool? m_Result;
 
         private void Result(bool result) => m_Result = result;

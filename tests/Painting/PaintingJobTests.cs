@@ -84,6 +84,16 @@ namespace Tests.Painting
             Assert.InRange(Vector3.Distance(camera.position, Vector3.zero), 0.001f, max * Vector3.Distance(target, Vector3.zero));
             Host.Run("wait 1.6");
             Assert.Contains("Main Camera position (0, 0, 0)", Host.Look());
+
+            // With no camera a press still starts a drag and a release ends it.
+            CameraManager manager = Find<CameraManager>();
+            bool? dragging = null;
+            manager.OnDragStateChanged += state => dragging = state;
+            Tests.Prirevio.TestUtil.Set(manager, "m_MainCamera", null);
+            Paint(OnSurface);
+            Assert.True(dragging);
+            Host.Run("paint up");
+            Assert.False(dragging);
         }
 
         [Fact]
@@ -152,12 +162,17 @@ namespace Tests.Painting
             Services.Collide(drops, ground, (new Vector3(0f, -0.55f, 2f), Vector3.up), (new Vector3(1f, -0.55f, 2f), new Vector3(0f, 1f, 1f)));
             Assert.Equal(1, Services.Emitted(splashes));
 
-            Host.Run("wait 3");
+            Assert.Contains("PostEvent Play_Rain_Intensity_4", Printed("wait 3"));
             Assert.Equal(550f, Services.EmissionRate(drops), 2);
             Assert.Equal(1.55f, Services.SpeedModifier(drops), 3);
             Assert.Contains("intensity 4", Host.Look());
             Assert.Contains("drying at fade speed 0.017", Host.Look());
             Assert.DoesNotContain("Play_Rain_Drop", CollideNow(drops, Surface.gameObject, (OnSurface, Vector3.up)));
+
+            // A stronger rain within the same intensity band posts its sound no second time.
+            Assert.DoesNotContain("Play_Rain_Intensity", Settings.SettingsJobTests.Capture(() => Scenario.OnRainStrengthChanged(0.71f)));
+            Assert.True(Services.EmissionRate(drops) > 550f);
+            Assert.Contains("intensity 4", Host.Look());
         }
 
         private static string CollideNow(ParticleSystem drops, GameObject other, params (Vector3, Vector3)[] hits)

@@ -54,6 +54,13 @@ namespace Tests.Scenario
             string tap = Printed("click Bell");
             Assert.Contains("Play_Bell_Tap", tap);
             Assert.DoesNotContain("Play_Bell_Ring", tap);
+
+            // Opening while a close still runs stops the close.
+            Container.CloseBrushContainer(false);
+            Host.Run("wait 0.5");
+            Container.OpenBrushContainer(false);
+            Host.Run("wait 5");
+            Assert.True(Container.IsOpen && InSlot(0).gameObject.activeSelf && InSlot(1).gameObject.activeSelf);
         }
 
         [Fact]
@@ -155,6 +162,12 @@ namespace Tests.Scenario
             Host.Run("focus off");
             Host.Run("focus on");
             Assert.Equal(PlayState.Paused, Director.state);
+
+            // A timeline that was set but not played stays still after a pause.
+            Timeline.SetPlayableAsset(Director.playableAsset);
+            Host.Run("focus off");
+            Host.Run("focus on");
+            Assert.NotEqual(PlayState.Playing, Director.state);
         }
     }
 }

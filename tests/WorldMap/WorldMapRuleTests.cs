@@ -44,18 +44,44 @@ namespace Tests.WorldMap
         }
 
         [Fact]
-        public void TheStatusCountsDownInHoursOfTheDayOrSaysWhyTheNodeIsClosed()
+        public void TheStatusCountsDownTheWholeWaitOrSaysWhyTheNodeIsClosed()
         {
             Returning(("scenario_0", "Completed"), ("scenario_1", "UnlocksNext+93600"), ("scenario_2", "Unrevealed"), ("last_scenario_id", 2), ("last_path_id", 1));
             ToWorldMap();
             Assert.Contains("Hidden <image>", Shown("LotusCircleNode"));
 
             Host.Run("click StoneGardenNode");
-            Assert.Matches("PopupStatus \"Come back in 01:59:5\\d\"", Shown("PopupStatus"));
+            Assert.Matches("PopupStatus \"Come back in 25:59:5\\d\"", Shown("PopupStatus"));
             Host.Run("click CloudTerraceNode");
             Assert.Contains("PopupStatus \"The way there is still hidden.\"", Shown("PopupStatus"));
             Host.Run("click LotusCircleNode");
             Assert.Contains("PopupStatus \"You can't go here, because you don't know the way.\"", Shown("PopupStatus"));
+        }
+
+        [Fact]
+        public void ASaveWhosePathDoesNotResolveStillOpensTheMapAndAPopupWithNoPath()
+        {
+            Returning(("scenario_1", "Unlocked"), ("last_scenario_id", 99), ("last_path_id", 99));
+            ToWorldMap();
+            Assert.True(UI.WorldMapUI.IsVisible());
+
+            Player.Find("StoneGardenNode").GetComponent<NodeUI>().PathData.Clear();
+            Host.Run("click StoneGardenNode");
+            Assert.Contains("PopupTitle \"Stone Garden\"", Shown("NodePopup"));
+            Assert.DoesNotContain("ProgressDot", Shown("NodePopup"));
+        }
+
+        [Fact]
+        public void ACompletionMovesOnlySuccessorsNotFurtherAlongAndAOneScenarioPathIsJudgedByIt()
+        {
+            Login();
+            LotusCircle.UpdateState(ScenarioData.State.Unlocked);
+            StillWater.UpdateState(ScenarioData.State.Completed);
+            Assert.Equal(ScenarioData.State.UnlocksNext, StoneGarden.CurrentState);
+            Assert.Equal(ScenarioData.State.Unlocked, LotusCircle.CurrentState);
+
+            PathData single = Prirevio.TestUtil.Set(ScriptableObject.CreateInstance<PathData>(), "m_ScenariosInOrder", new System.Collections.Generic.List<ScenarioData> { LotusCircle });
+            Assert.True(single.IsPathAvailable() && single.IsPathVisible());
         }
 
         [Fact]

@@ -29,9 +29,11 @@ namespace CyreFen
         {
             if (brush == null)
             {
-                // Unlike the branch below, this one has no null check on the painter.
-                m_DecalPainter.Radius = 0;
-                m_DecalPainter.Texture = null;
+                if (m_DecalPainter != null)
+                {
+                    m_DecalPainter.Radius = 0;
+                    m_DecalPainter.Texture = null;
+                }
                 if (m_BrushSFXManager != null)
                 {
                     m_BrushSFXManager.BrushData = null;

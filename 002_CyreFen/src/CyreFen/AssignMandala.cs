@@ -36,6 +36,12 @@ namespace CyreFen
 		#region Private Methods
 		void OnScenarioLoaded()
 		{
+			// The previous scenario's subscription is dropped first, so listeners do not pile up.
+			if ( m_GuidedMandalaGameModeSettings != null )
+			{
+				m_GuidedMandalaGameModeSettings.MandalaChangedEvent.RemoveListener( OnMandalaChanged );
+			}
+
 			// Only the guided mandala mode subscribes to mandala changes; other modes clear the
 			// decal.
 			if ( ScenarioManager.Instance.ScenarioData.GameModeSettings is GuidedMandalaGameModeSettings guidedMandalaGameModeSettings )

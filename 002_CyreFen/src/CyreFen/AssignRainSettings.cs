@@ -85,11 +85,13 @@ namespace CyreFen
 			m_ModifyRadiusRandom.Max =
 				ScenarioManager.Instance.ScenarioData.GetMaximumRainRadius( normalizedRainAmount );
 
+			// The sound is posted only when the strength crosses into another intensity band.
 			int currentIntensity = CurrentRainIntensity;
-			if ( currentIntensity != m_LastIntensity )
+			if ( currentIntensity == m_LastIntensity )
 			{
-				m_LastIntensity = currentIntensity;
+				return;
 			}
+			m_LastIntensity = currentIntensity;
 
 			// Play rain intensity sound
 			if ( CurrentRainIntensity >= 0 && CurrentRainIntensity < m_Rain_IntensityPlayEvents.Length )

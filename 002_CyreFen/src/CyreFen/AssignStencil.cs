@@ -34,6 +34,12 @@ namespace CyreFen
 		#region Private Methods
 		void OnScenarioLoaded()
 		{
+			// The previous scenario's subscription is dropped first, so listeners do not pile up.
+			if ( m_StencilPaintingGameModeSettings != null )
+			{
+				m_StencilPaintingGameModeSettings.StencilChangedEvent.RemoveListener( OnStencilChanged );
+			}
+
 			// Only the stencil painting mode subscribes to stencil changes; other modes leave the
 			// texture untouched.
 			if ( ScenarioManager.Instance.ScenarioData.GameModeSettings is StencilPaintingGameModeSettings mandalaGameModeSettings )

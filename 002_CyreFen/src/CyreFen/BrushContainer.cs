@@ -34,8 +34,9 @@ namespace CyreFen
 				GameManager.Instance.AudioManager.PlaySFX( m_OpenSoundEvent.Id, null );
 			}
 
-			// Open and close start separate coroutines; calling one while the other runs lets both
-			// toggle the same brushes.
+			// Open and close stop the other's coroutine first, so only the latest call toggles the
+			// brushes.
+			StopAllCoroutines();
 			StartCoroutine( ActivateBrushesWithDelay( true ) );
 		}
 
@@ -46,6 +47,7 @@ namespace CyreFen
 				GameManager.Instance.AudioManager.PlaySFX( m_CloseSoundEvent.Id, null );
 			}
 
+			StopAllCoroutines();
 			StartCoroutine( ActivateBrushesWithDelay( false ) );
 		}
 

@@ -170,6 +170,8 @@ namespace CyreFen {
 
         private Vector3 CalculateZoomTarget() {
             Vector3 targetPoint = Vector3.zero;
+            // With no camera there is nothing to zoom; the press still starts a drag.
+            if (m_MainCamera == null) return targetPoint;
 
             // Get current mouse position (in screen space)
             Vector3 mousePosition = m_CurrentDragPosition;

@@ -292,10 +292,9 @@ namespace CyreFen
                 return;
             }
             
-            await SetDatabaseJsonValue($"users/{playerId}", userData, "Update user data");
-            
-            // Fires even when the write failed, because the helper's result is ignored.
-            onUserDataUpdated?.Invoke();
+            // Fires only when the write succeeded.
+            if (await SetDatabaseJsonValue($"users/{playerId}", userData, "Update user data"))
+                onUserDataUpdated?.Invoke();
         }
         #endregion
 
@@ -487,9 +486,16 @@ namespace CyreFen
             var task = GetDatabaseSnapshot($"groups/{groupId}/playerIds", "Check player in group");
             
             yield return CoroutineWrapper(task, snapshot => {
-                // An empty or unreadable member list also removes the local user, so a timeout
-                // here signs the player out too.
-                if (snapshot == null || snapshot.ChildrenCount == 0)
+                // A failed or timed-out read says nothing about membership, so it only fails the
+                // check; an empty member list removes the local user.
+                if (snapshot == null)
+                {
+                    Debug.LogError("Could not read the group's players");
+                    callback(false);
+                    return;
+                }
+
+                if (snapshot.ChildrenCount == 0)
                 {
                     Debug.LogError("Player does not exist in group, removing user from Firebase");
                     RemoveUserData();
@@ -551,8 +557,14 @@ namespace CyreFen
             var task = GetDatabaseSnapshot("users", "Check username uniqueness");
             
             yield return CoroutineWrapper(task, snapshot => {
-                // A failed read also returns true, so a timeout lets a name through unchecked.
-                if (snapshot == null || snapshot.ChildrenCount == 0)
+                // A failed read cannot show the name is free, so it fails the check.
+                if (snapshot == null)
+                {
+                    callback(false);
+                    return;
+                }
+
+                if (snapshot.ChildrenCount == 0)
                 {
                     callback(true);
                     return;
@@ -633,14 +645,10 @@ namespace CyreFen
                 
                 // Only a failed read lands here; a missing user gives a non-null snapshot with
                 // null JSON, which JsonUtility turns into a null record that fails validation
-                // below.
+                // below. A failed read says nothing about the member, so it is only skipped.
                 if (userSnapshot == null)
                 {
-                    Debug.LogError($"Error getting user data for {otherPlayerId}, removing from group");
-                    // Prunes the group entry so later loads skip it.
-                    yield return StartCoroutine(RemoveDatabaseValueCoroutine(
-                        $"groups/{groupId}/playerIds/{otherPlayerId}", 
-                        "Remove invalid user from group"));
+                    Debug.LogError($"Error getting user data for {otherPlayerId}, skipping them");
                     continue;
                 }
                 

@@ -43,6 +43,7 @@ namespace CyreFen
         private RectTransform m_RectTransform;
         private CanvasGroup m_CanvasGroup;
         private Tween m_CurrentTween;
+        private bool m_CurrentTweenState;
 
         /// <summary>
         /// Runs as a coroutine so that subscription and component lookup wait for the GameManager
@@ -87,7 +88,7 @@ namespace CyreFen
 
         /// <summary>
         /// Calls made before Start has finished find no RectTransform or CanvasGroup, so an
-        /// animated show then does nothing.
+        /// animated show then shows at once.
         /// </summary>
         public virtual void Show(bool skipAnimation = false, bool skipAudio = false)
         {
@@ -126,8 +127,9 @@ namespace CyreFen
         public virtual void SetVisibility(bool state, bool skipAnimation = false, bool skipAudio = false)
         {
             // Read before any change, because the scale and fade paths activate the object at once
-            // on show.
-            bool previousVisibility = IsVisible();
+            // on show. While a tween runs the panel counts as already in its target state, so a
+            // show during a hide (the object is still active) is a change and stops the hide.
+            bool previousVisibility = m_CurrentTween != null ? m_CurrentTweenState : IsVisible();
 
             // Only animate if the panel state is changing
             if (previousVisibility != state)
@@ -159,6 +161,7 @@ namespace CyreFen
                 }
 
                 // Animate based on type
+                m_CurrentTweenState = state;
                 switch (m_AnimationType)
                 {
                     case UIPanelAnimationType.Scale:
@@ -175,9 +178,12 @@ namespace CyreFen
 
         private void AnimateScale(bool show, float duration)
         {
-            // With no RectTransform the call returns and visibility stays as it was.
+            // With no RectTransform there is nothing to scale, so the change is applied at once.
             if (m_RectTransform == null)
+            {
+                ApplyFinalState(show);
                 return;
+            }
 
             if (show)
             {
@@ -201,7 +207,10 @@ namespace CyreFen
         private void AnimateFade(bool show, float duration)
         {
             if (m_CanvasGroup == null)
+            {
+                ApplyFinalState(show);
                 return;
+            }
 
             if (show)
             {

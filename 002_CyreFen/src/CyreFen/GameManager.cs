@@ -139,9 +139,10 @@ namespace CyreFen {
 		}
 
 		private void OnApplicationQuit() {
-			// If this object was a destroyed duplicate, or quit came before setup, this save game
-			// is null.
-			activeSaveGame.EndSaveGame();
+			// If this object was a destroyed duplicate, or quit came before setup, there is no
+			// save game to end.
+			if (activeSaveGame != null)
+				activeSaveGame.EndSaveGame();
 		}
 
 		//hacked together way to pause in VR, might conflict with other systems

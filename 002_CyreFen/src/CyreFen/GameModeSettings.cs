@@ -17,9 +17,10 @@ namespace CyreFen
     }
     [HideInInspector] public GameModes GameMode => m_GameMode;
     /// <summary>
-    /// Not serialized, so it holds a value only after OnValidate has run.
+    /// Serialized, so the value OnValidate sets in the editor is kept in the asset for a built
+    /// player.
     /// </summary>
-    protected GameModes m_GameMode;
+    [SerializeField] protected GameModes m_GameMode;
 
     protected abstract void OnValidate();
     public abstract void StartGameMode();

@@ -156,8 +156,9 @@ namespace CyreFen
             // anonymous login
             Debug.Log("[LoginUIPanel] Starting anonymous login...");
             m_LoadingText.text = "Logging in...";
-            // When the login fails, the callback hides the panel and returns, but the coroutine
-            // goes on to the sign-up or validation step below.
+            // When the login fails, the callback hides the panel and goes offline, and the
+            // coroutine ends there instead of going on to the sign-up or validation step below.
+            bool loginFailed = false;
             yield return GameManager.Instance.FirebaseManager.AnonymousLogin(
                 (guestId) =>
                 {
@@ -172,6 +173,7 @@ namespace CyreFen
                         // Go straight to game - OnDoneLoggingIn handles offline mode properly
                         GameManager.Instance.OnDoneLoggingIn();
                         Hide();
+                        loginFailed = true;
                         return;
                     }
                     else
@@ -183,6 +185,8 @@ namespace CyreFen
                     }
                 }
             );
+            if (loginFailed)
+                yield break;
 
             // Maybe already been signed up but just did not find the user in the database with the 'Anonymous login' id
             if (isSignedUp == false)

@@ -141,9 +141,8 @@ namespace CyreFen
             
             // Decide which path we should treat as "current" for this node/popup
             PathData pathDataForPopup = null;
-            // Unlike SetUnknownScenarioText, this chain has no null checks, so WorldMapUI and
-            // CurrentPath must exist.
-            PathData currentPath = GameManager.Instance.UIManager.WorldMapUI.CurrentPath.PathData;
+            // WorldMapUI must exist; a current path the save did not resolve gives no path data.
+            PathData currentPath = GameManager.Instance.UIManager.WorldMapUI.CurrentPath?.PathData;
 
             if (m_CurrentNode.PathData != null && m_CurrentNode.PathData.Count > 0)
             { 
@@ -184,8 +183,8 @@ namespace CyreFen
             
             // Hub scenarios get no progress row, and hub entries are skipped when counting. With
             // the order [hub, A, B, C] and the node at B (index 2), three dots are drawn, and A
-            // and B are lit.
-            if (!scenarioData.IsHubScenario)
+            // and B are lit. With no path resolved there is no row either.
+            if (!scenarioData.IsHubScenario && pathDataForPopup != null)
             {
                 for (int i = 0; i < pathDataForPopup.ScenariosInOrder.Count; i++)
                 {
@@ -293,13 +292,13 @@ namespace CyreFen
                     if (m_CurrentNode.CurrentState == ScenarioData.State.UnlocksNext)
                     {
                         // The countdown is clamped at zero so it never shows a negative time. The
-                        // "hh" format wraps at 24 hours, so longer waits show only the leftover
-                        // hours.
+                        // hours are the whole hours left, so a wait of more than a day shows them
+                        // all.
                         TimeSpan remainingTime = m_CurrentNode.ScenarioData.UnlocksTime - DateTimeOffset.UtcNow;
                         if (remainingTime < TimeSpan.Zero)
                             remainingTime = TimeSpan.Zero;
 
-                        m_ScenarioStatusText.text = "Come back in " + remainingTime.ToString(@"hh\:mm\:ss");
+                        m_ScenarioStatusText.text = "Come back in " + ((int)remainingTime.TotalHours).ToString("00") + remainingTime.ToString(@"\:mm\:ss");
                     }
                     else 
                     {

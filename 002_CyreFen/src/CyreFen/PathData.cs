@@ -94,8 +94,8 @@ namespace CyreFen
         Debug.LogWarning("No scenarios in path");
         return false;
       }
-      // This checks the second scenario, so a path with a single scenario is out of range here.
-      return m_ScenariosInOrder[1].CurrentState >= ScenarioData.State.Unlocked;
+      // This checks the second scenario, or the only one of a single-scenario path.
+      return m_ScenariosInOrder[Mathf.Min(1, m_ScenariosInOrder.Count - 1)].CurrentState >= ScenarioData.State.Unlocked;
     }
 
     public bool IsPathVisible()
@@ -105,7 +105,7 @@ namespace CyreFen
         Debug.LogWarning("No scenarios in path");
         return false;
       }
-      return m_ScenariosInOrder[1].CurrentState >= ScenarioData.State.Locked;
+      return m_ScenariosInOrder[Mathf.Min(1, m_ScenariosInOrder.Count - 1)].CurrentState >= ScenarioData.State.Locked;
     }
 
     public bool IsPathCompleted()

@@ -175,7 +175,9 @@ namespace CyreFen
                 state = maxState;
             }
 
-            // Guarded so that completing again does not restart successors' timers or relock them.
+            // Guarded so that completing again does not restart successors' timers or relock them;
+            // a successor already waiting, unlocked or completed through another path keeps its
+            // state.
             if (state == State.Completed && this.state != State.Completed)
             {
                 // Find all paths that contain this scenario
@@ -184,7 +186,7 @@ namespace CyreFen
                 foreach (var path in pathsContainingThisScenario)
                 {
                     var nextScenario = path.GetNextScenario(this);
-                    if (nextScenario != null)
+                    if (nextScenario != null && nextScenario.CurrentState < State.UnlocksNext)
                     {
                         if (GameManager.Instance.ActiveSaveGame.LastPathId == path.PathID)
                         {

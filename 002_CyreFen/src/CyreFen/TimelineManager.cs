@@ -24,6 +24,7 @@ namespace CyreFen
 
         private PlayableDirector m_PlayableDirector;
         private bool m_TimeLineIsPaused = false;
+        private bool m_IsPausedByGame = false;
 
         public bool TimeLineIsPaused {  get { return m_TimeLineIsPaused; } }
 
@@ -43,11 +44,13 @@ namespace CyreFen
         }
 
         /// <summary>
-        /// Removes the listener added in Start, so a destroyed manager no longer gets pause events.
+        /// Removes the listener added in Start, so a destroyed manager no longer gets pause events;
+        /// a game manager already gone needs no removal.
         /// </summary>
         private void OnDestroy()
         {
-            GameManager.Instance.onGamePausedEvent.RemoveListener(OnGamePaused);
+            if (GameManager.Instance != null)
+                GameManager.Instance.onGamePausedEvent.RemoveListener(OnGamePaused);
         }
 
         public void SetPlayableAsset(PlayableAsset playableAsset, bool play = false)
@@ -80,21 +83,27 @@ namespace CyreFen
             m_PlayableDirector.Stop();
             m_PlayableDirector.time = 0;
             m_TimeLineIsPaused = false;
+            m_IsPausedByGame = false;
         }
 
         private void OnGamePaused(bool isPaused)
         {
             if (isPaused)
             {
+                // Only a playing timeline is resumed later, not one that was never started, has
+                // finished or waits on a marker.
+                if (m_PlayableDirector.state == PlayState.Playing)
+                    m_IsPausedByGame = true;
                 m_PlayableDirector.Pause();
             }
             else
             {
                 // Don't play the timeline if it was paused on a marker
-                if (!m_TimeLineIsPaused)
+                if (!m_TimeLineIsPaused && m_IsPausedByGame)
                 {
                     m_PlayableDirector.Play();
                 }
+                m_IsPausedByGame = false;
             }
         }
 

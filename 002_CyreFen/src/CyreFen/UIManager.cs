@@ -112,13 +112,15 @@ namespace CyreFen
         }
 
         /// <summary>
-        /// Unsubscribing leaves the panel in the active stack if it is still visible there.
+        /// Unsubscribing also takes the panel off the active stack, since its hide would no longer
+        /// be heard.
         /// </summary>
         public void UnsubscribeFullScreenUIPanel(FullScreenUIPanel fullScreenUIPanel)
         {
             if (fullScreenUIPanel == null || !m_UIPanels.Contains(fullScreenUIPanel)) return;
 
             m_UIPanels.Remove(fullScreenUIPanel);
+            m_ActiveUIPanels.Remove(fullScreenUIPanel);
             fullScreenUIPanel.VisibilityChangedEvent -= OnVisibilityChanged;
         }
     }

@@ -100,8 +100,9 @@ namespace CyreFen
 
             m_Paths.ForEach(path => path.UpdateVisuals());
             // m_CurrentPath is set only when SetupPlayers resolves it from the save; if that
-            // failed, this line throws.
-            m_CurrentPathName.text = "The " + m_CurrentPath.PathData.PathName;
+            // failed, the path name is left as it is.
+            if (m_CurrentPath != null)
+                m_CurrentPathName.text = "The " + m_CurrentPath.PathData.PathName;
 
             // The popup is refreshed only on a forced update, and only while it is open.
             if (m_NodePopup.gameObject.activeSelf && force)
