@@ -665,15 +665,6 @@ namespace CyreFen
             callback(otherPlayers);
         }
         
-        private IEnumerator RemoveDatabaseValueCoroutine(string path, string operationName)
-        {
-            var task = RemoveDatabaseValue(path, operationName);
-            
-            yield return CoroutineWrapper(task, success => {
-                // no-op
-            });
-        }
-        
         /// <summary>
         /// Checks required fields and non-negative numbers only; it does not check that groupId is
         /// numeric.
