@@ -59,28 +59,27 @@ namespace SimpleJSON
             // target entries whose keys are absent from the source are left untouched.
             if(sourceJsonNode.IsObject)
             {
-                foreach (JSONNode key in sourceJsonNode.Keys)
+                foreach (string key in sourceJsonNode.Keys)
                 {
-                    string k = (string)key;
-                    JSONNode child = sourceJsonNode[k];
+                    JSONNode child = sourceJsonNode[key];
                     if (child.IsArray || child.IsObject)
                     {
                         // An existing container of the same kind at the target slot is reused and
                         // filled recursively rather than replaced, so nested merges keep prior
                         // content; a leaf or other kind there is replaced.
-                        if(targetJsonNode[k].Tag != child.Tag)
+                        if(targetJsonNode[key].Tag != child.Tag)
                         {
                             if (child.IsArray)
-                                targetJsonNode[k] = new JSONArray();
+                                targetJsonNode[key] = new JSONArray();
                             if (child.IsObject)
-                                targetJsonNode[k] = new JSONObject();
+                                targetJsonNode[key] = new JSONObject();
                         }
-                        CopyTo(targetJsonNode[k], child);
+                        CopyTo(targetJsonNode[key], child);
                     }
                     else
                     {
                         // Plain values are copied, so the target shares no node with the source.
-                        targetJsonNode[k] = Copy(child);
+                        targetJsonNode[key] = Copy(child);
                     }
                 }
             }
