@@ -100,7 +100,7 @@ namespace SimpleJSON
 
         public static implicit operator JSONNode(string s) => s == null ? new JSONNull() : new JSONString(s);
         public static implicit operator JSONNode(float f) => new JSONNumber(double.Parse(f.ToString("R", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture));
-        public static implicit operator JSONNode(int i) => new JSONNumber((long)i);
+        public static implicit operator JSONNode(int i) => new JSONNumber(i);
         public static implicit operator JSONNode(long l) => new JSONNumber(l);
         public static implicit operator JSONNode(bool b) => new JSONBool(b);
 
