@@ -55,13 +55,13 @@ namespace Prirevio.JSON.Utilities
         /// Every value is stored as a JSON string, so numeric-looking values stay quoted in the
         /// output.
         /// </summary>
-        public static SimpleJSON.JSONObject DictionaryToJSON(Dictionary<string, string> dictionary)
+        public static JSONObject DictionaryToJSON(Dictionary<string, string> dictionary)
         {
             JSONObject jsonObject = new JSONObject();
 
             foreach (KeyValuePair<string, string> keyValuePair in dictionary)
             {
-                jsonObject.Add(keyValuePair.Key, new SimpleJSON.JSONString(keyValuePair.Value));
+                jsonObject.Add(keyValuePair.Key, new JSONString(keyValuePair.Value));
             }
 
             return jsonObject;
