@@ -289,7 +289,7 @@ namespace CyreFen
             {
                 // Relies on the State enum order, in which every state before Unlocked means
                 // locked.
-                if ((int)scenario.CurrentState < (int)ScenarioData.State.Unlocked)
+                if (scenario.CurrentState < ScenarioData.State.Unlocked)
                 {
                     scenario.UpdateState(ScenarioData.State.Unlocked);
                 }
