@@ -89,11 +89,11 @@ namespace CyreFen
 
 			m_PickUpAnimation?.Kill();
 			// Target is half a unit in front of the camera.
-			Vector3 cameraForward = Camera.main.transform.position + ( Camera.main.transform.forward * 0.5f );
+			Vector3 holdPosition = Camera.main.transform.position + ( Camera.main.transform.forward * 0.5f );
 
 			m_PickUpAnimation = DOTween.Sequence()
 				.Join(
-					transform.DOMove( cameraForward, GameSettings.Instance.PickBrushDuration )
+					transform.DOMove( holdPosition, GameSettings.Instance.PickBrushDuration )
 						.SetEase( Ease.InOutCubic )
 				).Join(
 					transform.DORotate( m_HoldRotation, GameSettings.Instance.PickBrushDuration )
