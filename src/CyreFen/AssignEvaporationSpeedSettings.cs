@@ -41,11 +41,11 @@ namespace CyreFen
         {
             if (paintFadeHandler == null) return;
             
-            bool evaporationSpeedIsNotZero = evaporationSpeed > 0;    
+            bool evaporationSpeedIsPositive = evaporationSpeed > 0;    
             // Disabling the component at zero or less also avoids dividing by zero below.
-            paintFadeHandler.enabled = evaporationSpeedIsNotZero;
+            paintFadeHandler.enabled = evaporationSpeedIsPositive;
         
-            if (!evaporationSpeedIsNotZero) return;
+            if (!evaporationSpeedIsPositive) return;
         
             // evaporationSpeed for fluid settings: 1 = 1ml/s, 100 = 100ml/s, so convert to l/s
             float evaporationSpeedInLitresPerSecond = evaporationSpeed / 1000f;
