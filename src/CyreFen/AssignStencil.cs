@@ -42,9 +42,9 @@ namespace CyreFen
 
 			// Only the stencil painting mode subscribes to stencil changes; other modes leave the
 			// texture untouched.
-			if ( ScenarioManager.Instance.ScenarioData.GameModeSettings is StencilPaintingGameModeSettings mandalaGameModeSettings )
+			if ( ScenarioManager.Instance.ScenarioData.GameModeSettings is StencilPaintingGameModeSettings stencilPaintingGameModeSettings )
 			{
-				m_StencilPaintingGameModeSettings = mandalaGameModeSettings;
+				m_StencilPaintingGameModeSettings = stencilPaintingGameModeSettings;
 				m_StencilPaintingGameModeSettings.StencilChangedEvent.AddListener( OnStencilChanged );
 				OnStencilChanged( m_StencilPaintingGameModeSettings.CurrentStencil );
 				return;
