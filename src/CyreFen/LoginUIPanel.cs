@@ -263,15 +263,15 @@ namespace CyreFen
         {
             // Written by the callback; this relies on CheckUsernameIsUnique having called it
             // before its coroutine ends.
-            bool setupSucces = false;
+            bool usernameIsUnique = false;
             yield return GameManager.Instance.FirebaseManager.CheckUsernameIsUnique(m_PlayerNameInputField.text,
             (isValid) =>
                 {
-                    setupSucces = isValid;
+                    usernameIsUnique = isValid;
                 }
             );
 
-            if(setupSucces)
+            if(usernameIsUnique)
             {
                 // FinishSignup saves player data to Firebase, then reports the result
                 yield return GameManager.Instance.FirebaseManager.FinishSignup(m_PlayerNameInputField.text, m_GroupIdInputField.text,
