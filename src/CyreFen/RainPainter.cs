@@ -62,8 +62,8 @@ namespace CyreFen
             {
                 var intersection = collisionEvents[n].intersection;
                 var normal = collisionEvents[n].normal;
-                var rayOrigin = 0f;
-                var origin = intersection + normal * rayOrigin;
+                var originOffset = 0f;
+                var origin = intersection + normal * originOffset;
                 var rotation = Quaternion.LookRotation(-normal, Vector3.up);
                 var rotationOffset = Quaternion.AngleAxis(Random.Range(0.0f, 360.0f), -normal);
                 rotation *= rotationOffset;
