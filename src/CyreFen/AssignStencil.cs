@@ -62,9 +62,8 @@ namespace CyreFen
 
 			if ( m_PaintableMeshTexture != null )
 			{
-				byte[] dataPNG = stencil.GetTextureAsPNG();
 				// The stencil is passed as PNG bytes and replaces the texture contents.
-				m_PaintableMeshTexture.LoadFromData( dataPNG, true );
+				m_PaintableMeshTexture.LoadFromData( stencil.GetTextureAsPNG(), true );
 			}
 		}
 

@@ -240,8 +240,7 @@ namespace CyreFen
             {
                 if (setting.key == key && setting != null)
                 {
-                    BaseSetting typedSetting = setting;
-                    return typedSetting.GetValue<T>();
+                    return setting.GetValue<T>();
                 }
             }
             return fallback;
