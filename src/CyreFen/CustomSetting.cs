@@ -39,7 +39,7 @@ namespace CyreFen
       if (typeof(T) == typeof(string))
       {
         // The string is parsed immediately so valueNode and value stay in sync.
-        this.value = (object)value as string;
+        this.value = value as string;
         valueNode = JSON.Parse(this.value);
         return;
       }

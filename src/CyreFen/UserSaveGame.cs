@@ -261,9 +261,9 @@ namespace CyreFen
         {
             foreach (var setting in m_Settings)
             {
-                if (setting.key == key && setting != null && setting is BaseSetting typedSetting)
+                if (setting.key == key && setting != null)
                 {
-                    typedSetting.SetValue(value);
+                    setting.SetValue(value);
                     if (alsoSave)
                     {
                         Save();
