@@ -12,8 +12,8 @@ namespace CyreFen
 
         public abstract void ResetToDefault();
 
-        public abstract SimpleJSON.JSONNode Serialize();
-        public abstract void Deserialize(SimpleJSON.JSONNode node);
+        public abstract JSONNode Serialize();
+        public abstract void Deserialize(JSONNode node);
 
         public abstract string GetSettingType();
 
@@ -60,15 +60,15 @@ namespace CyreFen
             this.value = (float)(object)value;
         }
 
-        public override SimpleJSON.JSONNode Serialize()
+        public override JSONNode Serialize()
         {
-            SimpleJSON.JSONObject json = new ();
+            JSONObject json = new ();
             json["type"] = GetSettingType();
             json["value"] = value;
             return json;
         }
 
-        public override void Deserialize(SimpleJSON.JSONNode node)
+        public override void Deserialize(JSONNode node)
         {
             value = node["value"].AsFloat;
         }
@@ -102,15 +102,15 @@ namespace CyreFen
             this.value = (int)(object)value;
         }
 
-        public override SimpleJSON.JSONNode Serialize()
+        public override JSONNode Serialize()
         {
-            SimpleJSON.JSONObject json = new ();
+            JSONObject json = new ();
             json["type"] = GetSettingType();
             json["value"] = value;
             return json;
         }
 
-        public override void Deserialize(SimpleJSON.JSONNode node)
+        public override void Deserialize(JSONNode node)
         {
             value = node["value"].AsInt;
         }
@@ -223,7 +223,7 @@ namespace CyreFen
             this.value = (string)(object)value;
         }
 
-        public override SimpleJSON.JSONNode Serialize()
+        public override JSONNode Serialize()
         {
             JSONObject json = new ();
             json["type"] = GetSettingType();
@@ -231,7 +231,7 @@ namespace CyreFen
             return json;
         }
 
-        public override void Deserialize(SimpleJSON.JSONNode node)
+        public override void Deserialize(JSONNode node)
         {
             // A missing "value" field yields SimpleJSON's empty string rather than null.
             value = node["value"].Value;

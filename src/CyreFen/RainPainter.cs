@@ -67,14 +67,14 @@ namespace CyreFen
                 var rotation = Quaternion.LookRotation(-normal, Vector3.up);
                 var rotationOffset = Quaternion.AngleAxis(Random.Range(0.0f, 360.0f), -normal);
                 rotation *= rotationOffset;
-                m_Painter.HandleHitPoint(false, 1, 1, UnityEngine.Random.Range(0, 10000), origin, rotation);
+                m_Painter.HandleHitPoint(false, 1, 1, Random.Range(0, 10000), origin, rotation);
             }
 
 
             if (playSingleEvent)
             {
     #if UNITY_EDITOR
-                UnityEngine.Debug.LogError("[AUDIO]: Playing single rain drop event");
+                Debug.LogError("[AUDIO]: Playing single rain drop event");
     #endif
                 GameManager.Instance.AudioManager.PlaySFX(m_RainDropSingleEvent.Id);
             }
