@@ -123,7 +123,7 @@ public class GameSettings : ScriptableObject
         // Null when no path contains the scenario; callers receive null after the error is logged.
         if (result == null)
         {
-            // Provide a more helpful error message that includes scenario and scene data when available
+            // The message names the scenario, when there is one, and every path in AllPaths
             string scenarioInfo = scenario != null ? $"id={scenario.ScenarioID} name={scenario.ScenarioName}" : "<null>";
             string allPathsInfo = string.Join(", ", AllPaths.ConvertAll(p => p != null ? p.PathName : "<null>"));
             Debug.LogError($"[GameSettings] GetPath: No path found for scenario {scenarioInfo}.\nAllPaths count={AllPaths?.Count}; names=[{allPathsInfo}]\nEnsure the PathData containing this ScenarioData is added to GameSettings.AllPaths.");

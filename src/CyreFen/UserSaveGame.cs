@@ -404,7 +404,7 @@ namespace CyreFen
                 m_RootJSONNode = null;
             }
 
-            // --- Case 1 & 2: No save or corrupt save ---
+            // --- No save or corrupt save ---
             if (m_RootJSONNode == null || m_RootJSONNode.Count == 0)
             {
                 Debug.Log("No save found, creating defaults.");
@@ -417,7 +417,7 @@ namespace CyreFen
                 return;
             }
 
-            // --- Case 3: We have a valid save file ---
+            // --- We have a valid save file ---
             DebugPrintSave();
             // Rebuilt purely from the file. Each setting's type comes from its "type" field, and
             // entries with an unknown type are dropped after logging.
@@ -448,9 +448,8 @@ namespace CyreFen
                         restoredSetting = new LongSetting() { key = key, defaultValue = 0L };
                         break;
                     case "custom":
-                        // The "custom" branch depends on a CustomSetting class that is not shown
-                        // in BaseSetting.cs. It is expected to round-trip the same "type"/"value"
-                        // shape.
+                        // CustomSetting round-trips the same "type"/"value" shape as the other
+                        // settings.
                         restoredSetting = new CustomSetting() { key = key, defaultValue = "" };
                         break;
                     default:
