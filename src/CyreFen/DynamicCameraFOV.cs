@@ -34,7 +34,7 @@ namespace CyreFen {
 
         private void Update() {
             // Check if screen resolution changed
-            float currentAspect = (float)Screen.width / (float)Screen.height;
+            float currentAspect = (float)Screen.width / Screen.height;
             // Recomputes only when the aspect changes by more than 0.01, so the log is not written
             // every frame.
             if (Mathf.Abs(currentAspect - lastAspect) > 0.01f) {
@@ -50,7 +50,7 @@ namespace CyreFen {
             }
 
             // Calculate current aspect ratio
-            float currentAspect = (float)Screen.width / (float)Screen.height;
+            float currentAspect = (float)Screen.width / Screen.height;
 
             // Calculate FOV adjustment based on aspect ratio difference
             float aspectRatioDifference = currentAspect / targetAspectRatio;
@@ -73,7 +73,7 @@ namespace CyreFen {
         private void OnGUI() {
             if (!showDebug) return;
 
-            float currentAspect = (float)Screen.width / (float)Screen.height;
+            float currentAspect = (float)Screen.width / Screen.height;
             GUILayout.BeginArea(new Rect(Screen.width - 310, 10, 300, 120));
             GUILayout.Box(
                 $"DYNAMIC FOV\n" +
