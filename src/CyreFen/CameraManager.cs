@@ -164,8 +164,7 @@ namespace CyreFen {
 
         private float ApplyZoomEasing(float progress) {
             // Custom easing curve: starts slow, accelerates in middle, and slows near the end
-            float easedProgress = progress * progress * (3f - 2f * progress);
-            return easedProgress;
+            return progress * progress * (3f - 2f * progress);
         }
 
         private Vector3 CalculateZoomTarget() {
@@ -176,8 +175,7 @@ namespace CyreFen {
             // Get current mouse position (in screen space)
             Vector3 mousePosition = m_CurrentDragPosition;
 
-            Vector3 screenPosition = mousePosition;
-            Ray ray = m_MainCamera.ScreenPointToRay(screenPosition);
+            Ray ray = m_MainCamera.ScreenPointToRay(mousePosition);
             // The plane sits 5 units in front of the original position and faces along the current
             // forward, so the zoom target always lies at that depth.
             Plane cameraPlane = new Plane(m_MainCamera.transform.forward, m_OriginalCameraPosition + m_MainCamera.transform.forward * 5f);
