@@ -237,9 +237,9 @@ namespace CyreFen
         /// With the multiplier of 100 used throughout, a setting of 0.75 becomes an RTPC value of
         /// 75.
         /// </summary>
-        private void SetVolume(AK.Wwise.RTPC rtpcValue, float volume, float multiplier = 100f)
+        private void SetVolume(AK.Wwise.RTPC rtpc, float volume, float multiplier = 100f)
         {
-            AkUnitySoundEngine.SetRTPCValue(rtpcValue.Id, volume * multiplier);
+            AkUnitySoundEngine.SetRTPCValue(rtpc.Id, volume * multiplier);
         }
     }
 }
