@@ -88,8 +88,7 @@ namespace CyreFen {
 
             // Calculate initial zoom target
             m_CurrentPaintablePosition = CalculateZoomTarget();
-            // Starts at the original position so a release before any zoom step snaps back from
-            // where the camera already is.
+            // Starts at the original position until the first zoom step sets it.
             m_CurrentZoomTarget = m_OriginalCameraPosition;
 
 

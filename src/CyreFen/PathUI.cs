@@ -11,7 +11,7 @@ namespace CyreFen
     /// <summary>
     /// Shows one path's emblem and title above its chain of nodes and segments, and fills those
     /// nodes and segments from PathData. The emblem and title appear once the chosen trigger node
-    /// leaves the Unknown state.
+    /// leaves the Unrevealed state.
     /// </summary>
     public class PathUI : MonoBehaviour
     {
