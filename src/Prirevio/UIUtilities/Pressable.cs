@@ -129,7 +129,7 @@ namespace Prirevio.UIUtilities
 
                 void OnScaleAnimationCompleted()
                 {
-                    ((Transform)m_RectTransform).localScale = m_Scale;
+                    m_RectTransform.localScale = m_Scale;
                     m_ScaleTween = null;
                 }
             }
