@@ -130,9 +130,9 @@ namespace Prirevio.UIUtilities
             // the new current one and do not recurse.
             m_CurrentSelectable = selectable;
 
-            foreach (Selectable selectable1 in m_Selectables)
+            foreach (Selectable member in m_Selectables)
             {
-                selectable1.Select(selectable1 == selectable);
+                member.Select(member == selectable);
             }
 
             if (previousSelectable != m_CurrentSelectable)
