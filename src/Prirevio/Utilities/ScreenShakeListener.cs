@@ -62,48 +62,48 @@ namespace Prirevio.Utilities
                 this.m_CurrentTween.Kill(true);
             }
 
-            float d = this.m_DefaultDuration;
-            float s = this.m_DefaultStrength;
-            int v = this.m_DefaultVibrato;
-            float r = this.m_DefaultRandomness;
-            bool sn = this.m_DefaultSnapping;
-            bool f = this.m_DefaultFadeOut;
-            ShakeRandomnessMode m = this.m_DefaultShakeRandomnessMode;
+            float duration = this.m_DefaultDuration;
+            float shakeStrength = this.m_DefaultStrength;
+            int vibrato = this.m_DefaultVibrato;
+            float randomness = this.m_DefaultRandomness;
+            bool snapping = this.m_DefaultSnapping;
+            bool fadeOut = this.m_DefaultFadeOut;
+            ShakeRandomnessMode randomnessMode = this.m_DefaultShakeRandomnessMode;
             if (screenShakeData != null)
             {
                 if (screenShakeData.Duration.HasValue)
                 {
-                    d = screenShakeData.Duration.Value;
+                    duration = screenShakeData.Duration.Value;
                 }
                 if (screenShakeData.Strength.HasValue)
                 {
-                    s = screenShakeData.Strength.Value;
+                    shakeStrength = screenShakeData.Strength.Value;
                 }
                 if (screenShakeData.Vibrato.HasValue)
                 {
-                    v = screenShakeData.Vibrato.Value;
+                    vibrato = screenShakeData.Vibrato.Value;
                 }
                 if (screenShakeData.Randomness.HasValue)
                 {
-                    r = screenShakeData.Randomness.Value;
+                    randomness = screenShakeData.Randomness.Value;
                 }
                 if (screenShakeData.Snapping.HasValue)
                 {
-                    sn = screenShakeData.Snapping.Value;
+                    snapping = screenShakeData.Snapping.Value;
                 }
                 if (screenShakeData.FadeOut.HasValue)
                 {
-                    f = screenShakeData.FadeOut.Value;
+                    fadeOut = screenShakeData.FadeOut.Value;
                 }
                 if (screenShakeData.ShakeRandomnessMode.HasValue)
                 {
-                    m = screenShakeData.ShakeRandomnessMode.Value;
+                    randomnessMode = screenShakeData.ShakeRandomnessMode.Value;
                 }
             }
 
             // A zero or negative duration or strength cancels the shake, but any earlier tween has
             // already been completed above.
-            if ((d <= 0f) || (s <= 0f))
+            if ((duration <= 0f) || (shakeStrength <= 0f))
             {
                 // Nothing to do anymore. Return.
                 return;
@@ -112,11 +112,11 @@ namespace Prirevio.Utilities
             Vector3 startPosition = this.m_Transform.position;
             // Strength is scaled per axis, so an axis left out of m_Axis gets zero strength and
             // does not move.
-            Vector3 strength = AxisUtilities.CreateVector3AxisFlags(this.m_Axis) * s;
+            Vector3 strength = AxisUtilities.CreateVector3AxisFlags(this.m_Axis) * shakeStrength;
             // Clamped to the 0 to 180 range the inspector allows, since the payload can carry any
             // value.
-            r = Mathf.Clamp(r, 0f, 180f);
-            this.m_CurrentTween = this.m_Transform.DOShakePosition(d, strength, v, r, sn, f, m)
+            randomness = Mathf.Clamp(randomness, 0f, 180f);
+            this.m_CurrentTween = this.m_Transform.DOShakePosition(duration, strength, vibrato, randomness, snapping, fadeOut, randomnessMode)
                 .OnComplete(() =>
                 {
                     // Only the shaken axes go back to the start position; movement on other axes
