@@ -23,7 +23,7 @@ namespace Prirevio.Utilities
         private float m_DefaultStrength = 1f;
         [SerializeField]
         private int m_DefaultVibrato = 10;
-        [SerializeField, Range(0f, 180f)]
+        [SerializeField, Range(ScreenShake.ScreenShakeData.RANDOMNESS_MIN, ScreenShake.ScreenShakeData.RANDOMNESS_MAX)]
         private float m_DefaultRandomness = 90f;
         [SerializeField]
         private bool m_DefaultFadeOut = true;
@@ -115,7 +115,7 @@ namespace Prirevio.Utilities
             Vector3 strength = AxisUtilities.CreateVector3AxisFlags(this.m_Axis) * shakeStrength;
             // Clamped to the 0 to 180 range the inspector allows, since the payload can carry any
             // value.
-            randomness = Mathf.Clamp(randomness, 0f, 180f);
+            randomness = Mathf.Clamp(randomness, ScreenShake.ScreenShakeData.RANDOMNESS_MIN, ScreenShake.ScreenShakeData.RANDOMNESS_MAX);
             this.m_CurrentTween = this.m_Transform.DOShakePosition(duration, strength, vibrato, randomness, snapping, fadeOut, randomnessMode)
                 .OnComplete(() =>
                 {
