@@ -118,13 +118,13 @@ namespace Prirevio.Utilities
         public bool IsTopPartOfParabolaSegment()
         {
             Vector3 top = GetTop();
-            float parabolaStart = GetIntersection();
+            float parabolaEnd = GetIntersection();
 
-            if (m_Velocity.x > 0 && top.x >= m_StartPoint.x && top.x <= parabolaStart)
+            if (m_Velocity.x > 0 && top.x >= m_StartPoint.x && top.x <= parabolaEnd)
             {
                 return true;
             }
-            if (m_Velocity.x < 0 && top.x <= m_StartPoint.x && top.x >= parabolaStart)
+            if (m_Velocity.x < 0 && top.x <= m_StartPoint.x && top.x >= parabolaEnd)
             {
                 return true;
             }
