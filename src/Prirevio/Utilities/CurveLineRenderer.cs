@@ -23,15 +23,15 @@ namespace Prirevio.Utilities
         [SerializeField]
         private GameObject m_ArrowHead;
 
-        /// <summary>
-        /// Lines past the curve are drawn only up to this fraction of t, letting the curve appear
-        /// to grow.
-        /// </summary>
         [Header("Seettings")]
         [SerializeField]
         [Tooltip("Determines in how many segments the curve will be drawn. Sort of the resolution of the line")]
         private int m_NumberOfPoints = 20;
 
+        /// <summary>
+        /// Lines past the curve are drawn only up to this fraction of t, letting the curve appear
+        /// to grow.
+        /// </summary>
         [SerializeField, Range(0.0f, 1.0f)]
         private float m_PercentageToShow = 1.0f;
 
