@@ -9,7 +9,7 @@ namespace Prirevio.Utilities
 {       
     /// <summary>
     /// Extension helpers shared across the toolkit; most assume a non-null receiver and only
-    /// SetLayerForAllChildren and SetTagForAllChildren check for null.
+    /// ReplaceTokens, SetLayerForAllChildren and SetTagForAllChildren check for null.
     /// </summary>
     public static class ExtentionMethods
     {
