@@ -11,40 +11,40 @@ namespace CyreFen
     /// </summary>
     public class BrushSFXManager : MonoBehaviour
     {
-        [HeaderAttribute("References")]
+        [Header("References")]
         [SerializeField] private PaintHitEventForwarder m_PaintHitEventForwarder;
-        [SerializeField, TooltipAttribute("Used to read the brush size (radius)")] private PaintIn3D.CwPaintDecal m_DecalPainter;
-        [HeaderAttribute("Velocity Settings")]
+        [SerializeField, Tooltip("Used to read the brush size (radius)")] private PaintIn3D.CwPaintDecal m_DecalPainter;
+        [Header("Velocity Settings")]
         [SerializeField]
-        [TooltipAttribute("How often to sample velocity (in seconds)")]
+        [Tooltip("How often to sample velocity (in seconds)")]
         private float m_VelocitySampleRate = 0.016f; // Sample every 0.016 seconds (1 frames at 60fps)
         [SerializeField]
-        [TooltipAttribute("How long to average velocity over (in seconds)")]
+        [Tooltip("How long to average velocity over (in seconds)")]
         private float m_VelocityAverageWindow = 0.1f; // Average over the last 0.1 second
-        [HeaderAttribute("Acceleration Settings")]
+        [Header("Acceleration Settings")]
         [SerializeField]
-        [TooltipAttribute("How long to average acceleration over (in seconds)")]
+        [Tooltip("How long to average acceleration over (in seconds)")]
         private float m_AccelerationAverageWindow = 0.1f;
 
-        [SerializeField, TooltipAttribute("Rectify to positive only (ignore deceleration)")]
+        [SerializeField, Tooltip("Rectify to positive only (ignore deceleration)")]
         private bool m_RectifyAcceleration = true;
 
-        [SerializeField, TooltipAttribute("Normalize acceleration to 0..1 before sending to Wwise")]
+        [SerializeField, Tooltip("Normalize acceleration to 0..1 before sending to Wwise")]
         private bool m_NormalizeAcceleration = true;
 
-        [SerializeField, TooltipAttribute("If true, use auto-peak tracking; otherwise use fixed reference")]
+        [SerializeField, Tooltip("If true, use auto-peak tracking; otherwise use fixed reference")]
         private bool m_AutoNormalizeAcceleration = true;
 
-        [SerializeField, TooltipAttribute("Fixed normalization reference (units/s^2) when auto is off")]
+        [SerializeField, Tooltip("Fixed normalization reference (units/s^2) when auto is off")]
         private float m_AccelerationReference = 2.0f;
 
-        [SerializeField, TooltipAttribute("Auto-peak decay speed (units/s^2 per second)")]
+        [SerializeField, Tooltip("Auto-peak decay speed (units/s^2 per second)")]
         private float m_AccelPeakDecayPerSecond = 2f;
 
-        [SerializeField, TooltipAttribute("Minimum reference used for normalization to prevent spikes")]
+        [SerializeField, Tooltip("Minimum reference used for normalization to prevent spikes")]
         private float m_AccelerationMinReference = 0.2f;
 
-        [SerializeField, TooltipAttribute("Suppress accel for first N samples of a stroke to avoid startup spikes")]
+        [SerializeField, Tooltip("Suppress accel for first N samples of a stroke to avoid startup spikes")]
         private int m_AccelWarmupSamples = 2;
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace CyreFen
         /// </summary>
         private float m_AccelerationAutoPeak = 0.1f;
         
-        [SerializeField, TooltipAttribute("How often to update the graph (in seconds)")]
+        [SerializeField, Tooltip("How often to update the graph (in seconds)")]
         private float m_GraphUpdateInterval = 0.1f;
         
         private BrushData m_BrushData;
@@ -77,7 +77,7 @@ namespace CyreFen
         private Queue<float> m_AccelerationNormHistory = new Queue<float>();
         private Rect m_AccelerationNormGraphRect = new Rect(10, 370, 300, 100);
 
-        [HeaderAttribute("Debug Visualization")]
+        [Header("Debug Visualization")]
         [SerializeField] private bool m_ShowDebugInfo;
         
         /// <summary>
