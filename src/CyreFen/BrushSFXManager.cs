@@ -84,11 +84,11 @@ namespace CyreFen
         /// Start point for the next line segment's distance; null means the next segment adds no
         /// distance.
         /// </summary>
-        private System.Nullable<Vector3> m_LastBrushHitPosition;
+        private Vector3? m_LastBrushHitPosition;
         
         private bool m_IsPainting;
         private float m_TimeSinceLastBrushHit;
-        private System.Nullable<Vector3> m_CurrentBrushPosition;
+        private Vector3? m_CurrentBrushPosition;
         private float m_TimeSinceLastSample;
         private float m_CurrentVelocity;
         private float m_CurrentAcceleration;
@@ -248,7 +248,7 @@ namespace CyreFen
                 float decay = m_AccelPeakDecayPerSecond * m_VelocitySampleRate;
                 // The peak drops by decay per sample but never goes below the current positive
                 // value or 0.0001, which keeps the divisor above zero.
-                m_AccelerationAutoPeak = Mathf.Max(new[]{ m_AccelerationAutoPeak - decay, m_CurrentAccelerationPositive, 0.0001f });
+                m_AccelerationAutoPeak = Mathf.Max(m_AccelerationAutoPeak - decay, m_CurrentAccelerationPositive, 0.0001f);
             }
 
             if (m_NormalizeAcceleration)
